@@ -1,0 +1,13 @@
+namespace Any2BlyC
+{
+    /// <summary>
+    /// Selects which objects an export takes: those on visible layers, everything, or the current
+    /// selection.
+    /// </summary>
+    public enum ExportOptions
+    {
+        ExportVisibleLayers,
+        ExportAll,
+        ExportSelected
+    }
+}

@@ -1,0 +1,59 @@
+using System;
+using System.Windows.Forms;
+using System.Runtime.InteropServices;
+using System.Threading;
+
+/// <summary>
+/// A message box that closes itself by sending WM_CLOSE to the window found by its caption.
+/// </summary>
+public class AutoClosingMessageBox
+{
+    const int WM_CLOSE = 0x0010;
+    System.Threading.Timer _timeoutTimer;
+    string _caption;
+
+    [DllImport("user32.dll", SetLastError = true)]
+    static extern IntPtr FindWindow(string lpClassName,
+        string lpWindowName);
+
+    [DllImport("user32.dll", CharSet = CharSet.Auto)]
+    static extern IntPtr
+      SendMessage(IntPtr hWnd, UInt32 Msg, IntPtr wParam,
+    IntPtr lParam);
+
+    /// <summary>
+    /// MessageBox.Show blocks until the box closes, so the timer must start first. The timeout is
+    /// in milliseconds.
+    /// </summary>
+    AutoClosingMessageBox(string text, string caption, int timeout, MessageBoxButtons MB, MessageBoxIcon MI)
+    {
+        _caption = caption;
+        _timeoutTimer = new System.Threading.Timer(OnTimerElapsed,
+            null, timeout, System.Threading.Timeout.Infinite);
+        MessageBox.Show(text, caption, MB);
+    }
+
+    public static void Show(int timeout, String text, String caption)
+    {
+        new AutoClosingMessageBox(text, caption, timeout, MessageBoxButtons.OK, MessageBoxIcon.None);
+    }
+
+    public static void Show(int timeout, String text)
+    {
+        new AutoClosingMessageBox(text, "", timeout, MessageBoxButtons.OK, MessageBoxIcon.None);
+    }
+
+    public static void Show(int timeout, String text, String caption, MessageBoxButtons MB, MessageBoxIcon MI)
+    {
+        new AutoClosingMessageBox(text, caption, timeout, MB, MI);
+    }
+    void OnTimerElapsed(object state)
+    {
+        // The search is by title only. If the box is already closed, nothing is found and no
+        // message is sent.
+        IntPtr mbWnd = FindWindow(null, _caption);
+        if (mbWnd != IntPtr.Zero)
+            SendMessage(mbWnd, WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
+        _timeoutTimer.Dispose();
+    }
+}
