@@ -12,7 +12,7 @@ namespace StepLib
     /// 10303-21 (STEP) file. Entity numbers are assigned only while walking Parti. So every part,
     /// component, model, face, bound, edge and vertex to be written must be reachable from it.
     /// </summary>
-    public class StepAssembly
+    public partial class StepAssembly
     {
         public StepPart TOPAss;
         public List<StepPart> Parti;
