@@ -23,7 +23,9 @@ namespace ZendaDor{
 			m_aEventSinkHelpers = new ArrayList();
 		}
 
-		public void add_onWMEventi(ICynoriaGammaBLYXEvents_onWMEventiEventHandler pDelegate)
+		public event ICynoriaGammaBLYXEvents_onWMEventiEventHandler onWMEventi
+		{
+		add
 		{
 				lock(this)
 				{
@@ -38,11 +40,11 @@ namespace ZendaDor{
 					// Each handler gets its own sink. The cookie is kept for Unadvise.
 					m_ConnectionPoint.Advise(tmp, out cookie);
 					tmp.m_dwCookie = cookie;
-					tmp.m_onWMEventiDelegate = pDelegate;
+					tmp.m_onWMEventiDelegate = value;
 					m_aEventSinkHelpers.Add(tmp);
 				}
 		}
-		public void remove_onWMEventi(ICynoriaGammaBLYXEvents_onWMEventiEventHandler pDelegate)
+		remove
 		{
 				lock(this)
 				{
@@ -56,7 +58,7 @@ namespace ZendaDor{
 							(ICynoriaGammaBLYXEvents_SinkHelper)m_aEventSinkHelpers[index];
 						// Only the first sink whose delegate equals the one given is removed.
 						// Adding the same handler twice needs two removes.
-						if (tmp.m_onWMEventiDelegate != null && tmp.m_onWMEventiDelegate.Equals(pDelegate))
+						if (tmp.m_onWMEventiDelegate != null && tmp.m_onWMEventiDelegate.Equals(value))
 						{
 							m_aEventSinkHelpers.RemoveAt(index);
 							m_ConnectionPoint.Unadvise(tmp.m_dwCookie);
@@ -73,6 +75,7 @@ namespace ZendaDor{
 					}
 				}
 		}
+		}
 
 		public ICynoriaGammaBLYXEvents_EventProvider(object obj)
 		{
@@ -80,7 +83,7 @@ namespace ZendaDor{
 		}
 		public void Dispose()
 		{
-			Finalize();
+			ReleaseSinks();
 			GC.SuppressFinalize(this);
 		}
   }

@@ -1,0 +1,5 @@
+namespace ARGuideline
+{
+    /// <summary>The caller's callback that ARGuidelineC keeps in BackFunc.</summary>
+    public delegate void MyDel();
+}
