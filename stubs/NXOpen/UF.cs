@@ -14,6 +14,7 @@ namespace NXOpen.UF
         public const int UF_OBJ_ALIVE = 3, UF_OBJ_NOT_BLANKED = 0, UF_OBJ_BLANKED = 1;
         public const int UF_MODL_SOLID_BODY = 36, UF_MODL_SHEET_BODY = 37, UF_DISP_rgb_model = 0;
         internal const int UF_OBJ_DELETED = 0;
+        public const int UF_FACET_NULL_FACET_ID = -1;
     }
 
     internal static class Nx
@@ -47,6 +48,7 @@ namespace NXOpen.UF
         public UFUi Ui { get; } = new UFUi();
         public UFUndo Undo { get; } = new UFUndo();
         public UFVec3 Vec3 { get; } = new UFVec3();
+        public UFFacet Facet { get; } = new UFFacet();
     }
 
     public class UFAssem
@@ -309,6 +311,42 @@ namespace NXOpen.UF
 
         static Box BoxOf(Tag t, int given, double[] point) =>
             t != Tag.Null ? Nx.Get<Body>(t).Box : given != 0 ? Box.Of(new[] { point }) : throw new NXException(3, "No object and no point given");
+    }
+
+    // Facet models: each face polygon of a body, split into a fan when it has more edges than allowed, in the
+    // coordinates the body is seen in (for an occurrence: of the assembly it occurs in).
+    public class UFFacet
+    {
+        public struct Parameters { public int max_facet_edges; }
+
+        internal class Model : NXObject { internal double[][][] facets; }
+
+        public void AskDefaultParameters(out Parameters parameters) => parameters = new Parameters { max_facet_edges = 3 };
+
+        public void FacetSolid(Tag solid, ref Parameters parameters, out Tag model)
+        {
+            var body = Nx.Get<Body>(solid);
+            var xf = body.comp?.Abs ?? Xf.Identity;
+            int max = Math.Max(3, parameters.max_facet_edges);
+            model = new Model
+            {
+                facets = body.faces.Select(f => f.Select(xf.Apply).ToArray()).SelectMany(p => p.Length <= max ? new[] { p }
+                    : Enumerable.Range(1, p.Length - 2).Select(i => new[] { p[0], p[i], p[i + 1] })).ToArray()
+            }.Tag;
+        }
+
+        // Next facet id of the model after facet_id (UF_FACET_NULL_FACET_ID: the first); UF_FACET_NULL_FACET_ID at the end.
+        public void CycleFacets(Tag model, ref int facet_id) =>
+            facet_id = facet_id + 1 < Nx.Get<Model>(model).facets.Length ? facet_id + 1 : UFConstants.UF_FACET_NULL_FACET_ID;
+
+        public void AskVerticesOfFacet(Tag model, int facet_id, out int num_vertices, double[,] vertices)
+        {
+            var f = Nx.Get<Model>(model).facets[facet_id];
+            num_vertices = f.Length;
+            for (int i = 0; i < f.Length; i++)
+                for (int j = 0; j < 3; j++)
+                    vertices[i, j] = f[i][j];
+        }
     }
 
     public class UFCsys

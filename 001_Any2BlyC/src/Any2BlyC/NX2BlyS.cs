@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using NXOpen;
 using MileLin;
 
-namespace Any2BlyC
+namespace NX2Bly3dLib2
 {
     /// <summary>
     /// These export and load settings take effect only when CompileStatics copies them into the

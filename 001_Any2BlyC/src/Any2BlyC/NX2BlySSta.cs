@@ -7,7 +7,7 @@ using NXOpen.Assemblies;
 using NXOpen.Utilities;
 using MileLin;
 
-namespace Any2BlyC
+namespace NX2Bly3dLib2
 {
     public class NX2BlySSta
     {

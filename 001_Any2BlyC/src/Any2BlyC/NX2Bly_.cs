@@ -14,7 +14,7 @@ using NXOpen.Layer;
 using System.Diagnostics;
 using NXOpen.Assemblies;
 
-namespace Any2BlyC
+namespace NX2Bly3dLib2
 {
     public class NX2Bly_
     {
@@ -266,7 +266,7 @@ namespace Any2BlyC
                     {
                         DraftingView[] Views = sheet.GetDraftingViews();
                         foreach (DraftingView view in Views)
-                            if (view.Style.General.ExtractedEdges == Preferences.GeneralExtractedEdgesOption.None)
+                            if (view.Style.General.ExtractedEdges == NXOpen.Preferences.GeneralExtractedEdgesOption.None)
                             {
                                 IsCBS = "Sheet: " + sheet.Name + "  View: " + view.Name;
                                 IsCB = true;

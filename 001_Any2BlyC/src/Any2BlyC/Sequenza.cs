@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using NXOpen;
 using MileLin;
 
-namespace Any2BlyC
+namespace NX2Bly3dLib2
 {
 	class Sequenza
 	{

@@ -1,6 +1,6 @@
 using NXOpen;
 
-namespace Any2BlyC
+namespace NX2Bly3dLib2
 {
 	internal class Sequenze
 	{

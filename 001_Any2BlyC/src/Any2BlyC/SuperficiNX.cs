@@ -3,7 +3,7 @@ using NXOpen;
 using NXOpen.UF;
 using MileLin;
 
-namespace Any2BlyC
+namespace NX2Bly3dLib2
 {
     public static partial class SuperficiNX
     {

@@ -1,4 +1,4 @@
-namespace Any2BlyC
+namespace NX2Bly3dLib2
 {
     /// <summary>
     /// Parameterless callback raised after settings are applied.

@@ -1,4 +1,4 @@
-namespace Any2BlyC
+namespace NX2Bly3dLib2
 {
     /// <summary>
     /// Selects which objects an export takes: those on visible layers, everything, or the current

@@ -1,7 +1,6 @@
 namespace DrataTec
 {
     using MileLin;
-    using LibBly;
     using OpenTK.Graphics;
     using System;
     using System.Collections.Generic;

@@ -360,7 +360,7 @@ namespace MileLin {
                     // A non-zero WParam refits the model before the GL scene is resized to the
                     // render panel.
                     if(message.WParam != IntPtr.Zero) {
-                        R.FitAll(fit: true);
+                        R.FitAll(transition: true);
                     }
                     R.ReSizeGLScene(R.RenderPanel.Width, R.RenderPanel.Height, false);
                     RenderNowT.Start();
@@ -368,13 +368,13 @@ namespace MileLin {
                     if(message.Msg == 52058) {
                     R.Assy.RootCompo.ShowAll();
                     R.CompilaTreeView();
-                    R.FitAll(fit: true);
+                    R.FitAll(transition: true);
                 } else
                     if(message.Msg == 52044) {
                     if(R.LS != null) {
                         // The section level maps perc (0–100) onto the slider range. Example:
                         // Minimum 0, Maximum 200, perc 25 gives 0 + (int)(0.25 × 200) = 50.
-                        R.LS.UpdateLiveSectionPlane(R.LS.SF.LiveSectionLevel.Minimum + (int)(SampleListener.perc / 100.0 * (double)(R.LS.SF.LiveSectionLevel.Maximum - R.LS.SF.LiveSectionLevel.Minimum)), BasicAxis: true);
+                        R.LS.UpdateLiveSectionPlane(R.LS.SF.LiveSectionLevel.Minimum + (int)(SampleListener.perc / 100.0 * (double)(R.LS.SF.LiveSectionLevel.Maximum - R.LS.SF.LiveSectionLevel.Minimum)), updateTrack: true);
                         R.Render();
                     } else if(R.PreSelectedObject is ComponenteBlyR) {
                         // Hover dwell on a component: a new component restarts the stopwatch and
@@ -729,7 +729,7 @@ namespace MileLin {
             // Without such a Tag, exactly one selected component is needed.
             if(((ToolStripMenuItem)sender).Tag is ParteBly) {
                 R.Assy.SetDisplayPart((ParteBly)((ToolStripMenuItem)sender).Tag);
-                R.FitAll(fit: true);
+                R.FitAll(transition: true);
                 R.CompilaTreeView();
                 return;
             }
@@ -746,7 +746,7 @@ namespace MileLin {
                 componenteBlyR = R.SelectedComponents[0];
             }
             R.Assy.SetDisplayPart(componenteBlyR);
-            R.FitAll(fit: true);
+            R.FitAll(transition: true);
             R.CompilaTreeView();
         }
 
@@ -757,7 +757,7 @@ namespace MileLin {
         }
 
         private void FitToolStripMenuItem_Click(object sender, EventArgs e) {
-            R.FitAll(fit: true);
+            R.FitAll(transition: true);
         }
 
         private void showAllToolStripMenuItem_Click(object sender, EventArgs e) {
@@ -811,7 +811,7 @@ namespace MileLin {
 
         private void ButtonEvent(object sender, _3DxMouse.ButtonEventArgs e) {
             if(e.ButtonMask.Pressed == 1024u) {
-                R.FitAll(fit: true);
+                R.FitAll(transition: true);
             }
         }
 
@@ -1644,7 +1644,7 @@ namespace MileLin {
             }
             // R.rotating is set before FitAll(false) so the new orientation is applied by the fit.
             R.rotating = true;
-            R.FitAll(fit: false);
+            R.FitAll(transition: false);
         }
     }
 }

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using OpenTK.Graphics.OpenGL;
 
-using MELNOTORMath = NX2Bly3dLib2.MELNOTORMath;
 namespace MileLin
 {
     public class BmpBly

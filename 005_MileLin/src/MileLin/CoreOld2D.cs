@@ -77,7 +77,7 @@ namespace MileLin
                 Evaluate();
                 System.Collections.Generic.List<CurveParteBly> CP = new System.Collections.Generic.List<CurveParteBly>();
                 CP.Add(this);
-                Box_ = new double[6];
+                Box_ = new double[] { double.MaxValue, double.MaxValue, double.MaxValue, double.MinValue, double.MinValue, double.MinValue };
                 new ParteBly().CalcolaIngombroCurve(CP, null, Box_);
                 return Box_;
             }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using OpenTK;
-using MELNOTOR3DMathUtility;
 
 namespace MileLin
 {
@@ -111,7 +110,7 @@ namespace MileLin
                 double Den;
                 double[] Ps = new double[3];
                 double[] Pe = new double[3];
-                double[] v2 = new double[] { 0.0, Const.DeuxPI };
+                double[] v2 = new double[] { 0.0, CONST.PI2 };
 
                 int kf;
                 // Picking is forced to faces only and live sectioning is turned off, so the axis
@@ -161,7 +160,7 @@ namespace MileLin
                         if (F.Loops.Count == 1 && F.Loops[0].EL.Count == 4)
                         {
                             F.Loops[0].EL.RemoveRange(1, 3);
-                            F.Loops[0].EL[0].MinMaxT[0] = 0; F.Loops[0].EL[0].MinMaxT[1] = Const.DeuxPI;
+                            F.Loops[0].EL[0].MinMaxT[0] = 0; F.Loops[0].EL[0].MinMaxT[1] = CONST.PI2;
                             F.Loops[0].EL[0].pl = null;
                             F.Loops[0].Ed.Clear();
                             F.Loops[0].evaluated = false;
@@ -293,8 +292,8 @@ namespace MileLin
                     LoopBly L2 = new LoopBly(L.versoBOrig);
                     L2.AddEdge(L.EL[1], false);
                     L.EL.RemoveAt(1);
-                    L.EL[0].MinMaxT[0] = 0; L.EL[0].MinMaxT[1] = Const.DeuxPI;
-                    L2.EL[0].MinMaxT[0] = 0; L2.EL[0].MinMaxT[1] = Const.DeuxPI;
+                    L.EL[0].MinMaxT[0] = 0; L.EL[0].MinMaxT[1] = CONST.PI2;
+                    L2.EL[0].MinMaxT[0] = 0; L2.EL[0].MinMaxT[1] = CONST.PI2;
                     RiportaSuAltroEdge(L.EL[0], Adjac);
                     RiportaSuAltroEdge(L2.EL[0], Adjac);
                     F.Loops.Add(L2);
@@ -307,7 +306,7 @@ namespace MileLin
                         { break; }
                     if (j == L.EL.Count)
                     { L.EL.RemoveRange(1, L.EL.Count - 1);
-                        L.EL[0].MinMaxT[0] = 0; L.EL[0].MinMaxT[1] = Const.DeuxPI;
+                        L.EL[0].MinMaxT[0] = 0; L.EL[0].MinMaxT[1] = CONST.PI2;
                         }
                     }
                 }
@@ -344,7 +343,7 @@ namespace MileLin
                     F.Loops[1].EL[2].CBly.type == MELNOTORMath.LINE_ACOSCURVE && F.Loops[1].EL[4].CBly.type == MELNOTORMath.LINE_ACOSCURVE
                     && F.Loops[1].EL[6].CBly.type == MELNOTORMath.LINE_ACOSCURVE)
                 { F.Loops[1].EL.RemoveRange(1, 6);
-                    F.Loops[1].EL[0].MinMaxT[0] = 0; F.Loops[1].EL[0].MinMaxT[1] = Const.DeuxPI;
+                    F.Loops[1].EL[0].MinMaxT[0] = 0; F.Loops[1].EL[0].MinMaxT[1] = CONST.PI2;
                     }
                 }
             internal void RemoveSharedEdges(FacciaBly F1)

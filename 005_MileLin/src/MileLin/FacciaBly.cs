@@ -800,7 +800,7 @@ namespace MileLin
 
         }
 
-        private bool ReadSurf_V2(int tipo, ref Surf S, byte[] buffer, ref int indexer)
+        internal static bool ReadSurf_V2(int tipo, ref Surf S, byte[] buffer, ref int indexer)
         {
             #region Surface data
 
@@ -876,7 +876,7 @@ namespace MileLin
                 tipo = BitConverter.ToUInt16(buffer, indexer);
                 indexer += 2;
                 Surf figliola = null;
-                this.ReadSurf_V2(tipo, ref figliola, buffer, ref indexer);
+                ReadSurf_V2(tipo, ref figliola, buffer, ref indexer);
                 S = new OffsetSurface(figliola, off);
 
                
@@ -926,7 +926,7 @@ namespace MileLin
                     }
                 }
 
-                S = new NurbsSurf(skipping, t1, U, nvert, mvert, V, uknots, vknots, controlpoints, rational);
+                S = new NurbsSurf(skipping, t1, U, uknots, nvert, V, vknots, mvert, controlpoints, rational);
                 return true;
             }
 
@@ -1188,7 +1188,7 @@ namespace MileLin
                         }
                     }
 
-                    surfData = new NurbsSurf(skipping, t1, U, nvert, mvert, V, uknots, vknots, controlpoints, rational);
+                    surfData = new NurbsSurf(skipping, t1, U, uknots, nvert, V, vknots, mvert, controlpoints, rational);
                 }
             }
             #endregion

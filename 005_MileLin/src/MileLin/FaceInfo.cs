@@ -1,7 +1,5 @@
 using System;
 using System.Windows.Forms;
-using NXOpen;
-using NXOpen.UF;
 using OpenTK;
 using OpenTK.Graphics;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using NXOpen;
-using NXOpen.UF;
 using OpenTK;
 using OpenTK.Graphics;
 

@@ -9,6 +9,9 @@ namespace MileLin
 	/// </summary>
 	public static class MELNOTORMath
 	{
+		public const int surfacePlaneOn = (int)IDENTITY.PLANE, surfaceCylinderOn = (int)IDENTITY.CYLINDER, surfaceConeOn = (int)IDENTITY.CONE,
+			LINE_ACOSCURVE = (int)IDENTITY.CONIC, LINE_NURBSCURVE = (int)IDENTITY.NURBS_CURVE;
+
     /// <summary>
     /// Rounds each value through single precision but keeps a double result. Example: 0.1 becomes
     /// 0.100000001490116. Values outside the float range become infinities.

@@ -159,6 +159,11 @@ namespace MileLin
             catch (Exception ) { }
         }
 
+        public static void test(Object X) { g_f_f(X); }
+        public static void test(double[] X) { g_f_f(X); }
+        public static void test(string text, double[] X) { g_f_f(text, X); }
+        public static void Log(Object X) { g_f_f(X); }
+
         public static void g_f_eve_f(Object X)
         {
             try

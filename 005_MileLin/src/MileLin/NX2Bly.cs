@@ -1,6 +1,5 @@
 namespace MileLin
 {
-    using LibBly;
     using NX2Bly3dLib2;
     using OpenTK.Graphics;
     using System;
@@ -419,6 +418,159 @@ internal class OBJBly
         getMesh(assemblyBly, name,Path.GetFileNameWithoutExtension(name));
         assemblyBly.SetDisplayPart(assemblyBly.PLL[0][0]);
         return assemblyBly;
+    }
+
+    /// <summary>
+    /// Reads the OBJ file into the first part: "v", "vt", "vn", "f" (polygons as triangle fans,
+    /// corners "v/vt/vn"), "g"/"o" groups (one model each), "mtllib" and "usemtl" (one face for
+    /// each run of a material, coloured by its diffuse). Every face corner gets its own vertex,
+    /// and a colour is split before 65535 vertices.
+    /// </summary>
+    private void getMesh(AssemblyBly assemblyBly, string fileName, string partName)
+    {
+        ParteBly P = assemblyBly.PLL[0][0];
+        P.partName = partName;
+        var Vertex = new List<Point>();
+        var UV = new List<Point>();
+        var Normals = new List<Point>();
+        var groups = new List<Group>();
+        var materials = new ArrayList();
+        MaterialeBlyObj current = null;
+        Group group = null;
+        char[] splitIdentifier = { ' ' };
+        IFormatProvider format = CultureInfo.InvariantCulture.NumberFormat;
+
+        foreach (string line in File.ReadAllLines(fileName))
+        {
+            string[] param = line.Trim().Split(splitIdentifier, StringSplitOptions.RemoveEmptyEntries);
+            if (param.Length == 0)
+            {
+                continue;
+            }
+            switch (param[0])
+            {
+                case "v":
+                    Vertex.Add(new Point(float.Parse(param[1], format), float.Parse(param[2], format), float.Parse(param[3], format)));
+                    break;
+                case "vt":
+                    UV.Add(new Point(float.Parse(param[1], format), param.Length > 2 ? float.Parse(param[2], format) : 0f));
+                    break;
+                case "vn":
+                    Normals.Add(new Point(float.Parse(param[1], format), float.Parse(param[2], format), float.Parse(param[3], format)));
+                    break;
+                case "mtllib":
+                    materials.AddRange(ReadMtlLib(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(fileName)), line.Trim().Substring(6).Trim())));
+                    break;
+                case "usemtl":
+                    current = null;
+                    foreach (MaterialeBlyObj m in materials)
+                    {
+                        if (param.Length > 1 && m.nome == param[1])
+                        {
+                            current = m;
+                        }
+                    }
+                    if (group != null)
+                    {
+                        // The next face starts a new face list with this material.
+                        group.CurrentGroupFaces = null;
+                    }
+                    break;
+                case "g":
+                case "o":
+                    group = new Group(param.Length > 1 ? param[1] : partName);
+                    groups.Add(group);
+                    break;
+                case "f":
+                    if (group == null)
+                    {
+                        group = new Group(partName);
+                        groups.Add(group);
+                    }
+                    var face = new Face();
+                    for (int i = 1; i < param.Length; i++)
+                    {
+                        face.addValue(param[i]);
+                    }
+                    if (face.Values.Count >= 3)
+                    {
+                        group.addFace(face, current);
+                    }
+                    break;
+            }
+        }
+
+        foreach (Group g in groups)
+        {
+            if (g.GroupFaces.Count == 0)
+            {
+                continue;
+            }
+            var modello = new ModelloBly();
+            modello.NameM = g.Name;
+            for (int k = 0; k < g.GroupFaces.Count; k++)
+            {
+                var mat = (MaterialeBlyObj)g.Mats[k];
+                float[] col = mat != null ? mat.diffuse : new[] { 0.7f, 0.7f, 0.7f, 1f };
+                ColoreBly CBly = null;
+                FacciaBly FBly = null;
+                float[] uv = null;
+                foreach (Face f in (ArrayList)g.GroupFaces[k])
+                {
+                    int ntri = f.Values.Count - 2;
+                    if (CBly == null || CBly.NV + ntri * 3 > 65535)
+                    {
+                        EndObjFace(FBly, uv, Normals.Count == 0);
+                        CBly = new ColoreBly(modello, col[0], col[1], col[2], col[3]);
+                        CBly.vertici = new float[65535 * 3];
+                        CBly.normali = new float[65535 * 3];
+                        CBly.indicitriangolo = new ushort[65535 * 3];
+                        CBly.Materiale = mat;
+                        FBly = new FacciaBly();
+                        FBly.r = col[0];
+                        FBly.g = col[1];
+                        FBly.b = col[2];
+                        FBly.a = col[3];
+                        FBly.C = CBly;
+                        CBly.Faces.Add(FBly);
+                        modello.Colors.Add(CBly);
+                        uv = new float[65535 * 2];
+                    }
+                    for (int t = 1; t <= ntri; t++)
+                    {
+                        ParseTriangle(new[] { f.Values[0], f.Values[t], f.Values[t + 1] }, Vertex, UV, Normals, ref uv, CBly, FBly);
+                    }
+                }
+                EndObjFace(FBly, uv, Normals.Count == 0);
+            }
+            modello.CalcolaBox();
+            P.MB.Add(modello);
+        }
+    }
+
+    /// <summary>
+    /// Closes a face built by getMesh: it takes the whole mesh of its colour.
+    /// </summary>
+    private static void EndObjFace(FacciaBly FBly, float[] uv, bool noNormals)
+    {
+        if (FBly == null)
+        {
+            return;
+        }
+        ColoreBly CBly = FBly.C;
+        FBly.num_vertex = CBly.NV;
+        FBly.num_tri = CBly.NT;
+        FBly.num_trix3 = CBly.NT * 3;
+        FBly.verticiuv = new float[CBly.NV * 2];
+        Array.Copy(uv, FBly.verticiuv, CBly.NV * 2);
+        FBly.AlreadyTass = true;
+        CBly.ResizeArrays();
+        if (noNormals)
+        {
+            CBly.CalcolaNormali();
+        }
+        FBly.CalcolaBox();
+        CBly.CreaZone();
     }
 
     private void ParseTriangle(string[] Tri, List<Point> Vertex, List<Point> UV, List<Point> Normals, ref float []  uv, ColoreBly CBly, FacciaBly FBly)

@@ -1140,6 +1140,33 @@ namespace MileLin {
                     }
             
         }
+        public override void Scale(double scale)
+        {
+            if (alreadyscaled) return;
+            alreadyscaled = true;
+            for (int j = 0; j < num_poles; j++)
+                for (int i = 0; i < 3; i++)
+                    P[j, i] *= scale;
+            if (pl != null)
+                pl.Scale(scale);
+        }
+
+        internal override void TransformCurve(double[] Mat)
+        {
+            // The poles are weighted (x*w, y*w, z*w, w): they are moved as Cartesian points.
+            double[] p = new double[3];
+            for (int j = 0; j < num_poles; j++)
+            {
+                for (int i = 0; i < 3; i++)
+                    p[i] = P[j, i] / P[j, 3];
+                MELNOTORMath.TransformPoint(p, Mat, p);
+                for (int i = 0; i < 3; i++)
+                    P[j, i] = p[i] * P[j, 3];
+            }
+            if (pl != null)
+                pl.Transform(Mat);
+        }
+
         internal override void Dispose()
         {
             this.Dispose2();

@@ -119,6 +119,27 @@ namespace MileLin
             }
         }
 
+        /// <summary>
+        /// A direction is periodic (closed) when, along every row of poles in that direction, the
+        /// first and the last pole coincide (Cartesian, within 1e-8).
+        /// </summary>
+        private void CheckPeriodicity()
+        {
+            int[] np = new int[] { numpU, numpV };
+            for (int UV = 0; UV < 2; UV++)
+            {
+                bool closed = true;
+                for (int r = 0; r < np[1 - UV] && closed; r++)
+                {
+                    int first = UV == 0 ? r * numpU : r, last = UV == 0 ? r * numpU + numpU - 1 : r + numpU * (numpV - 1);
+                    for (int i = 0; i < 3; i++)
+                        if (Math.Abs(P[first, i] / P[first, 3] - P[last, i] / P[last, 3]) > 1e-8)
+                            closed = false;
+                }
+                periodic[UV] = fullyperiodic[UV] = closed;
+            }
+        }
+
         private NurbsSurf Clone(bool CloneArrays)
         {
             if (CloneArrays)
@@ -184,7 +205,7 @@ namespace MileLin
                 tassellato = new NurbsSurfEval(this, 0.5, 0.5); //Risoluzione u,v
             // Q is indexed [u, v].
             Q = new MELNOTORQuad2[tassellato.npTassQ[0] - 1, tassellato.npTassQ[1] - 1];
-            double[][] uv = tassellato.uvQ;
+            List<double>[] uv = tassellato.uvQ;
             double[,][] PPQ = tassellato.PPQ;
             for (int i = 0; i < tassellato.npTassQ[1] - 1; i++)
             {

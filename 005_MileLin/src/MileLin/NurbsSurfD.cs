@@ -215,7 +215,7 @@ namespace MileLin
             if (n != null)
             {
                 MELNOTORMath.Vec3Cross(d1uknot, d1vknot, n);
-                MELNOTORMath.Unitize(n);
+                MELNOTORMath.Vec3Unitize(n);
                 if (foro)
                 {
                     MELNOTORMath.Negate(n, n);

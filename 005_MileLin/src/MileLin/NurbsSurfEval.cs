@@ -182,6 +182,39 @@ namespace MileLin
             return;
         }
         /// <summary>
+        /// Adds to newJ the knots to insert in direction UV: the middle of the knot support of each
+        /// inner pole whose control polygon bends, in any row, by more than angTol (radians) or
+        /// leaves the chord of its two neighbours by more than distTol.
+        /// </summary>
+        internal void FindSpansToRefine(double distTol, double angTol, List<double> newJ, int degree, int[] npU_V, int UV)
+        {
+            double[] kk = k[UV];
+            double[][] p = new double[3][];
+            double[] proj = new double[3];
+            for (int j = 1; j < npU_V[UV] - 1; j++)
+            {
+                bool refine = false;
+                for (int r = 0; r < npU_V[1 - UV] && !refine; r++)
+                {
+                    for (int q = 0; q < 3; q++)
+                    {
+                        int index = UV == 0 ? j - 1 + q + npU_V[0] * r : r + npU_V[0] * (j - 1 + q);
+                        p[q] = new double[] { P[index, 0] / P[index, 3], P[index, 1] / P[index, 3], P[index, 2] / P[index, 3] };
+                    }
+                    double[] a = MELNOTORMath.Vec3Sub(p[1], p[0]), b = MELNOTORMath.Vec3Sub(p[2], p[1]);
+                    double la = MELNOTORMath.Vec3Mod(a), lb = MELNOTORMath.Vec3Mod(b);
+                    if (la > 0 && lb > 0 && Math.Acos(Math.Max(-1, Math.Min(1, MELNOTORMath.Vec3Dot(a, b) / (la * lb)))) > angTol)
+                        refine = true;
+                    else if (UtilityDistance.DistanceVertexToSegment(p[1], p[0], p[2], proj) > distTol)
+                        refine = true;
+                }
+                double u = (kk[j] + kk[j + degree + 1]) / 2;
+                if (refine && u > kk[degree] && u < kk[kk.Length - 1 - degree] && !newJ.Contains(u) && Array.IndexOf(kk, u) < 0)
+                    newJ.Add(u);
+            }
+        }
+
+        /// <summary>
         /// Builds the sample parameters for each direction in increasing order, from the first to
         /// the last valid knot.
         /// </summary>

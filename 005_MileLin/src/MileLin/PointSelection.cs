@@ -6,8 +6,7 @@ using System.Threading;
 using OpenTK;
 using OpenTK.Graphics.OpenGL;
 using System.Drawing;
-using Utility;
-using NxBly3DLib;
+using static MileLin.Utility;
 using System.Globalization;
 using System.ComponentModel;
 
@@ -270,7 +269,7 @@ namespace MileLin
                 if (CB != null)
                 {
                     
-                    if (CB.type == CurveType.Line)
+                    if (CB.type == MELNOTORCurveTypes.LINE)
                     {
                         LineCurve LL = (LineCurve) CB;
                         if (endPoints.Checked) points.Add(LL.start);
@@ -292,7 +291,7 @@ namespace MileLin
                             points.Add(MELNOTORMath.TransformPoint(next, Minv));
                         }
                     }
-                    else if (CB.type == CurveType.Conic)
+                    else if (CB.type == MELNOTORCurveTypes.CONIC)
                     {
                         ConicCurve LL = (ConicCurve)CB;
                         double[] tmp = new double[3];

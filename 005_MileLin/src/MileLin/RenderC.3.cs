@@ -409,7 +409,7 @@ namespace MileLin
 
                             // A drag only turns into a box selection once the cursor has moved
                             // more than 30 pixels from the press point.
-                            if (dd > 30 && BoxSelectionMode != SelectionTypeBox.None)
+                            if (dd > 30 && BoxSelectionMode != BoxSelectionType.None)
                             {
                                 zoomselectioncursor = true;
                                 zoomselectioncursorsel = true;
@@ -440,9 +440,9 @@ namespace MileLin
                         if (x.ToLower().EndsWith(".lnk"))
                         {
                             // Get shortcut target
-                            IWshRuntimeLibrary.IWshShell shell = new IWshRuntimeLibrary.WshShell();
-                            IWshRuntimeLibrary.IWshShortcut link = (IWshRuntimeLibrary.IWshShortcut)shell.CreateShortcut(x);
-                            x = link.TargetPath;
+                            object shell = Activator.CreateInstance(Type.GetTypeFromProgID("WScript.Shell"));
+                            object link = shell.GetType().InvokeMember("CreateShortcut", System.Reflection.BindingFlags.InvokeMethod, null, shell, new object[] { x });
+                            x = (string)link.GetType().InvokeMember("TargetPath", System.Reflection.BindingFlags.GetProperty, null, link, null);
                         }
 
                         if (DragDropDelegate != null)
@@ -614,7 +614,7 @@ namespace MileLin
                 // A click that is quick (under 300 ms) and narrow on either axis (under 20 px) is
                 // treated as a single pick rather than a box, and so is any drag when box
                 // selection is off.
-                if (BoxSelectionMode == SelectionTypeBox.None || (RectTimer.ElapsedMilliseconds < 300 && (AB[0] < 20 || AB[1] < 20)))
+                if (BoxSelectionMode == BoxSelectionType.None || (RectTimer.ElapsedMilliseconds < 300 && (AB[0] < 20 || AB[1] < 20)))
                 {
                     SelectObject(LastPt.X, LastPt.Y, true);
                     RectTimer.Stop();

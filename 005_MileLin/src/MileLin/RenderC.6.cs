@@ -15,7 +15,7 @@ namespace MileLin
         #region Attributes
 
         #region Public
-        public static bool testMELNOTOR = System.Environment.GetEnvironmentVariable("COMPUTERNAME").StartsWith("MELNOTOR_")
+        public static bool testMELNOTOR = (System.Environment.GetEnvironmentVariable("COMPUTERNAME") ?? "").StartsWith("MELNOTOR_")
                       || (System.Environment.GetEnvironmentVariable("COMPUTERNAME") == "PC-DEV2");
         public static List<double[]> PPP = new List<double[]>();
         public static bool disableUNDOMandager = false;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using NX2BLY3DLib;
 using System.Diagnostics;
 using System.IO;
 

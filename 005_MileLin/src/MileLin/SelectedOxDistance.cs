@@ -1,6 +1,4 @@
 using System.Windows.Forms;
-using NXOpen;
-using NXOpen.UF;
 using OpenTK;
 using OpenTK.Graphics;
 

@@ -127,6 +127,27 @@ namespace MileLin
             return true;
 
         }
+        /// <summary>
+        /// The file keeps centre and radius only, so a sphere with its own frame maps the (u,v) of
+        /// the face vertices without it, as the sphere read back evaluates them; the frame is dropped.
+        /// </summary>
+        internal void FixUVPoints(int start_vertexx3, int num_vertex, float[] vertici, float[] normali, float[] verticiuv)
+        {
+            if (Matrix == null || verticiuv == null)
+                return;
+            Matrix = InvMatrix = null;
+            double u = 0, v = 0;
+            double[] p = new double[3];
+            for (int i = 0; i < num_vertex; i++)
+            {
+                for (int k = 0; k < 3; k++)
+                    p[k] = vertici[start_vertexx3 + i * 3 + k];
+                evaluateUV(p, ref u, ref v, null);
+                verticiuv[i * 2] = (float)u;
+                verticiuv[i * 2 + 1] = (float)v;
+            }
+        }
+
         internal override void CompilaSingolarita()
         {
             Singularity = new List<double>[2] { new List<double>(), 

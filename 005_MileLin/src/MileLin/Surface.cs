@@ -10,6 +10,8 @@ namespace MileLin
     public abstract class Surf
     {
         public static int IDC = 0;
+        public const int CYLINDER = (int)IDENTITY.CYLINDER, CONE = (int)IDENTITY.CONE, SPHERE = (int)IDENTITY.SPHERE, TORUS = (int)IDENTITY.TORUS,
+            EXTRUDE = (int)IDENTITY.EXTRUDE, REVOLVE = (int)IDENTITY.REVOLVED, PLANE = (int)IDENTITY.PLANE, NURBS = (int)IDENTITY.NURBS;
         
         public int ID;
         public int type;

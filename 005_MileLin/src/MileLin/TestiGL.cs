@@ -1,9 +1,9 @@
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using OpenTK.Graphics.OpenGL;
 
-using MELNOTORMath = NX2Bly3dLib2.MELNOTORMath;
 namespace MileLin
 {
     /// <summary>

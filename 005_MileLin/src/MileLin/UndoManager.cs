@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.IO;
 using System.Collections.Generic;
-using Bly3D;
 
 namespace MileLin
 {

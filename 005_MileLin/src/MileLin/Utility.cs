@@ -512,8 +512,8 @@ namespace MileLin
                 S.CompilaSingolarita();
                 // A singular edge at parameter 0 or 1 is the apex itself. The circle fit is
                 // skipped there and the apex is used as that end's centre, with a radius of 0.
-                Boolean saveinFirst = S.Singularity[1 - m].Contains(0);
-                Boolean saveinLast = S.Singularity[1 - m].Contains(1);
+                bool saveinFirst = S.Singularity[1 - m].Contains(0);
+                bool saveinLast = S.Singularity[1 - m].Contains(1);
                 if (saveinFirst)
                     Array.Copy(tmpline, Center, 3);
                 else if (saveinLast)

@@ -1,7 +1,5 @@
 using System;
-using MELNOTORGeometryLibrary;
 using System.Collections.Generic;
-using MatiCore;
 using NX2Bly3dLib2;
 
 namespace MileLin

@@ -6,8 +6,6 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 
-using NXOpen;
-using NXOpen.UF;
 using OpenTK;
 using OpenTK.Graphics;
 

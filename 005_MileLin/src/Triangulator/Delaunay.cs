@@ -447,8 +447,8 @@ namespace Triangulator
                         // triangle.
                         if (nn[0] * ff[1] - nn[1] * ff[0] >= 0)
                         {
-                            MELNOTORMath.Unitize(ff);
-                            MELNOTORMath.Unitize(nn);
+                            MELNOTORMath.Vec3Unitize(ff);
+                            MELNOTORMath.Vec3Unitize(nn);
                             Cosine = ff[0] * nn[0] + ff[1] * nn[1];
                             if (Cosine < maxAngleCosine)
                             { // here i try to find the maximum angle between edges

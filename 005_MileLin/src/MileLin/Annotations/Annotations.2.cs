@@ -5,14 +5,13 @@ using System.Windows.Forms;
 using OpenTK.Graphics.OpenGL;
 
 
-using MELNOTORMath = NX2Bly3dLib2.MELNOTORMath;
 namespace MileLin.Annotations
 {
     /// <summary>
     /// Text label drawn at a 3D point, joined to it by a bent leader line from the side of the text
     /// nearest the point.
     /// </summary>
-    public class BTLabels : MileLin.Notes
+    public class BTLabels : MileLin.Annotations.Notes
     {
         internal EdgeBly E;
         public double[] point = new double[3];

@@ -3,7 +3,6 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using OpenTK.Graphics.OpenGL;
 
-using MELNOTORMath = NX2Bly3dLib2.MELNOTORMath;
 namespace MileLin.Extras
 {
     class ScreenShot
