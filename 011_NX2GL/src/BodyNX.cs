@@ -4,8 +4,6 @@ using NXOpenUI;
 using NXOpen.UF;
 using System;
 using System.Windows.Forms;
-using NX2Bly3dLib2;
-using MileLin;
 
 namespace NX2GL
 {

@@ -1,6 +1,5 @@
 using Any2GL;
 using MELNOTOR;
-using NX2Bly3dLib2;
 using NX2GL;
 using NXOpen;
 using NXOpen.Assemblies;
@@ -12,6 +11,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using Features = NXOpen.Features;
+using UF = NXOpen.UF;
 
 namespace NX2GL
 {
@@ -601,7 +601,7 @@ namespace NX2GL
 			List<NXObject> list2 = new List<NXObject>();
 			foreach (NXComponente componente in Componenti)
 			{
-				if (componente.OP == ComponentOperation.Delete)
+				if (componente.OP == ComponentOperation.Remove)
 				{
 					componente.RimuoviSede();
 					list2.Add(componente.compoInAss);
@@ -662,7 +662,7 @@ namespace NX2GL
 						Macro.g_f_f(ex.Message);
 					}
 				}
-				else if (componente.OP == ComponentOperation.Edit)
+				else if (componente.OP == ComponentOperation.Move)
 				{
 					GlobalMembersNXClamp.RepositionComponent(((NXComponente)componente.MatchedEvmerel).compoInClamp, componente.compoMat, scale);
 					((NXComponente)componente.MatchedEvmerel).UpdateMatrixString(scale);

@@ -165,7 +165,7 @@ namespace NX2Bly3dLib2
       // opzioniPanel
       //
       this.opzioniPanel.Dock = DockStyle.Top;
-      this.opzioniPanel.Height = 132;
+      this.opzioniPanel.Size = new System.Drawing.Size(360, 132);
       this.opzioniPanel.Controls.Add(this.partFolderL);
       this.opzioniPanel.Controls.Add(this.partFolder);
       this.opzioniPanel.Controls.AddRange(opzioni);
@@ -173,6 +173,7 @@ namespace NX2Bly3dLib2
       // fileListPanel
       //
       this.fileListPanel.Dock = DockStyle.Fill;
+      this.fileListPanel.Size = new System.Drawing.Size(360, 160);
       this.fileListPanel.Padding = new Padding(12, 0, 12, 0);
       this.fileListPanel.Name = "fileListPanel";
       this.fileListPanel.Controls.Add(this.searchDirsL);
@@ -210,7 +211,7 @@ namespace NX2Bly3dLib2
       // pulsantiPanel
       //
       this.pulsantiPanel.Dock = DockStyle.Bottom;
-      this.pulsantiPanel.Height = 44;
+      this.pulsantiPanel.Size = new System.Drawing.Size(360, 44);
       this.pulsantiPanel.Controls.Add(this.OkB);
       this.pulsantiPanel.Controls.Add(this.CancelB);
       //

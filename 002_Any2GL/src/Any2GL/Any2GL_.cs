@@ -35,9 +35,9 @@ namespace Any2GL
             simpleFilenames = new List<string>();
             foreach (FileInfo f in FIMachine)
             {
-                // Both names are upper-cased so that GetFilename can match case-insensitively. Add
+                // The simple name is upper-cased so that GetFilename can match case-insensitively. Add
                 // to both lists together to keep their indexes aligned.
-                fileNames.Add(f.FullName.ToUpper());
+                fileNames.Add(f.FullName);
                 simpleFilenames.Add(Path.GetFileName(f.FullName).ToUpper());
             }
         }
@@ -126,6 +126,7 @@ namespace Any2GL
         public void AggiungiInfoGuideline(bool StockEmbedded, double scale)
         {
             StreamWriter Fs = File.AppendText(nomeFile);
+            Fs.NewLine = "\r\n";
 
             Fs.WriteLine("MELNOTOR_#_SAVEFILE");
             Fs.WriteLine("Item:\t" + Path.GetFileNameWithoutExtension(nomeFile));
@@ -185,7 +186,7 @@ namespace Any2GL
         /// </summary>
         public void TrovaPathEVersione()
         {
-            GLInstallDir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(new char[] { '\\' });
+            GLInstallDir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(new char[] { '\\', '/' });
             GLInstallDir = Path.GetDirectoryName(GLInstallDir);
             return;
         }
