@@ -15,11 +15,13 @@ namespace MileLin
     {
         public Panel RenderPanel;
         public Button openPanel1B;
+        /// <summary>Tree of the components, filled by RenderC (treeView1).</summary>
+        public TreeView treeView1;
 
         public BlyFormL2()
         {
             SuspendLayout();
-            RenderPanel = new Panel() { Name = "RenderPanel", Dock = DockStyle.Fill, BackColor = Color.White };
+            RenderPanel = new Panel() { Name = "RenderPanel", Dock = DockStyle.Fill, BackColor = Color.White, Size = ClientSize };
             openPanel1B = new Button() { Name = "openPanel1B", Text = "Open...", Location = new Point(5, 5), Size = new Size(80, 28) };
             openPanel1B.Click += new EventHandler(openPanel1B_Click);
             RenderPanel.Controls.Add(openPanel1B);
@@ -42,6 +44,9 @@ namespace MileLin
             RenderPanel.Controls.Add(pin);
             Controls.Add(RenderPanel);
             RenderPanel.SendToBack();
+            treeView1 = new TreeView() { Name = "treeView1", Dock = DockStyle.Left, Width = 220 };
+            Controls.Add(treeView1);
+            treeView1.SendToBack();
             Text = "Bly 3D Viewer";
             FormBorderStyle = FormBorderStyle.Sizable;
             ResumeLayout(false);

@@ -1559,7 +1559,8 @@ namespace MileLin
                             ICA = new int[Parti.Length - 1];
                             for (int j = 1; j < Parti.Length; j++)
                             {
-                                if (j == 2)
+                                // 192: axis point, axis direction, radius (a real), reference direction.
+                                if (j == 3)
                                 {
                                     R = ConvertiDouble(Parti[j]);
                                 }

@@ -515,6 +515,23 @@ namespace MileLin
         }
 
         /// <summary>
+        /// Un-marks every filtered face (FacciaBlyR.Filtered) of the assembly and empties
+        /// FilteredFaces.
+        /// </summary>
+        public void ClearFiltered()
+        {
+            if (Assy != null && Assy.RootCompo != null)
+                foreach (List<ModelloBlyR> L in Assy.RootCompo.RenderModels)
+                    foreach (ModelloBlyR MR in L)
+                    {
+                        foreach (FacciaBlyR FR in MR.FRLPieni) FR.Filtered = false;
+                        foreach (FacciaBlyR FR in MR.FRLTrans) FR.Filtered = false;
+                    }
+            foreach (FacciaBlyR FR in FilteredFaces) FR.Filtered = false;
+            FilteredFaces.Clear();
+        }
+
+        /// <summary>
         /// The texture image of the file, loaded once per assembly.
         /// </summary>
         public BmpBly FindOrAddBitmap(string FileName)

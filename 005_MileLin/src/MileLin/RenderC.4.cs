@@ -605,7 +605,12 @@ namespace MileLin
             Owner = Handle;
             Hndl = new Handles(this);
             wi = null;
-            wi = OpenTK.Platform.Utilities.CreateWindowsWindowInfo(Handle);
+            // Under Mono on X11 the window is an X11 one, on the display, screen and root window
+            // of Mono's WinForms driver.
+            Type x11 = Environment.OSVersion.Platform == PlatformID.Unix ? Type.GetType("System.Windows.Forms.XplatUIX11, System.Windows.Forms") : null;
+            Func<string, object> x = n => x11.GetField(n, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            wi = x11 == null ? OpenTK.Platform.Utilities.CreateWindowsWindowInfo(Handle)
+                : OpenTK.Platform.Utilities.CreateX11WindowInfo((IntPtr)x("DisplayHandle"), (int)x("ScreenNo"), Handle, (IntPtr)x("RootWindow"), IntPtr.Zero);
             // 32-bit colour, 24-bit depth, 8-bit stencil, 4 samples, 2 buffers and no stereo. The
             // context must be current before LoadAll and InitGL issue GL calls.
             OpenGLPanel = new GraphicsContext(new GraphicsMode(new ColorFormat(32), 24, 8, 4, ColorFormat.Empty, 2, false), wi);

@@ -4,8 +4,9 @@ namespace MileLin.Properties
 {
     /// <summary>
     /// Images and cursors of the viewer. The original art is not in the repository: each entry is
-    /// a blank placeholder of the size the viewer uses (a plain white background, a cross for the
-    /// cursors), made in code so no resource file is needed.
+    /// a blank placeholder of the size the viewer uses (a grey-blue gradient for the default
+    /// wallpaper, white for the white one, a cross for the cursors), made in code so no resource
+    /// file is needed.
     /// </summary>
     public static class Resources
     {
@@ -15,6 +16,15 @@ namespace MileLin.Properties
         {
             Bitmap b = new Bitmap(w, h);
             using (Graphics g = Graphics.FromImage(b)) g.Clear(c);
+            return b;
+        }
+
+        static Bitmap Sfumata(int w, int h, Color sopra, Color sotto)
+        {
+            Bitmap b = new Bitmap(w, h);
+            using (Graphics g = Graphics.FromImage(b))
+            using (System.Drawing.Drawing2D.LinearGradientBrush br = new System.Drawing.Drawing2D.LinearGradientBrush(new Rectangle(0, 0, w, h), sopra, sotto, 90f))
+                g.FillRectangle(br, 0, 0, w, h);
             return b;
         }
 
@@ -66,7 +76,7 @@ namespace MileLin.Properties
         public static Bitmap pointLabel { get { return Vuota(32, 32); } }
         public static Bitmap rainbow { get { return Piena(64, 64, Color.White); } }
         // Wallpapers and logo are loaded as GL textures, so they keep power-of-two sizes.
-        public static Bitmap Sfondo2 { get { return Piena(64, 64, Color.White); } }
+        public static Bitmap Sfondo2 { get { return Sfumata(64, 64, Color.FromArgb(96, 112, 144), Color.FromArgb(208, 216, 232)); } }
         public static Bitmap Sfondo2___white { get { return Piena(64, 64, Color.White); } }
         public static Bitmap BLY { get { return Vuota(64, 64); } }
         // The bitmap is kept: under Mono the icon handle refers to its pixels.
