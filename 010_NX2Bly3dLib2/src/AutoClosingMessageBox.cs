@@ -51,9 +51,21 @@ public class AutoClosingMessageBox
     {
         // The search is by title only. If the box is already closed, nothing is found and no
         // message is sent.
-        IntPtr mbWnd = FindWindow(null, _caption);
-        if (mbWnd != IntPtr.Zero)
-            SendMessage(mbWnd, WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
+        try
+        {
+            IntPtr mbWnd = FindWindow(null, _caption);
+            if (mbWnd != IntPtr.Zero)
+                SendMessage(mbWnd, WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
+        }
+        catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
+        {
+            // No user32 (Mono): the box is a form of this process, closed on its own thread.
+            Form[] forms = new Form[Application.OpenForms.Count];
+            ((System.Collections.ICollection)Application.OpenForms).CopyTo(forms, 0);
+            foreach (Form f in forms)
+                if (f.Text == _caption)
+                    f.BeginInvoke(new MethodInvoker(f.Close));
+        }
         _timeoutTimer.Dispose();
     }
 }

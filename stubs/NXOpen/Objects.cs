@@ -64,7 +64,7 @@ namespace NXOpen
         }
     }
 
-    public class Body : DisplayableObject
+    public partial class Body : DisplayableObject
     {
         internal bool sheet;
         internal List<double[][]> faces = new List<double[][]>();

@@ -4,7 +4,10 @@
 // numbers with '.' decimals, lengths in the part's units, angles in radians):
 //   units mm|inch
 //   body NAME solid|sheet LAYER COLOR            a body; the "face" lines after it are its faces
-//   face x y z x y z x y z ...                   corners of one face (a polygon) of the last body
+//   face x y z x y z x y z ...                   corners of one face (a planar polygon) of the last body
+//   face disc x y z nx ny nz r                   a planar face bounded by a circle: centre, normal, radius
+//   face cylinder x y z ax ay az r h             the side of a cylinder: base centre, axis, radius, height
+//                                                (faces face outwards: corners counterclockwise seen from there)
 //   line LAYER COLOR VIEW x1 y1 z1 x2 y2 z2       VIEW is "-" for a model curve, else the view or sheet it belongs to
 //   arc LAYER COLOR VIEW cx cy cz r start end Xx Xy Xz Yx Yy Yz          (X, Y: axes of the arc's plane)
 //   ellipse LAYER COLOR VIEW cx cy cz rx ry start end Xx Xy Xz Yx Yy Yz
@@ -26,6 +29,9 @@ using System.IO;
 using System.Linq;
 using NXOpen.Assemblies;
 using NXOpen.Drawings;
+
+// NX 6 or later, which the NX2Bly viewer path (005 NX2Bly) wants.
+[assembly: System.Reflection.AssemblyVersion("6.0.0.0")]
 
 namespace NXOpen
 {
@@ -58,7 +64,11 @@ namespace NXOpen
         readonly Dictionary<UndoMarkId, string> markNames = new Dictionary<UndoMarkId, string>();
         internal int displayState = 1;
 
-        Session() { Parts = new PartCollection(this); }
+        Session()
+        {
+            Parts = new PartCollection(this);
+            Libufun.Register();
+        }
 
         public PartCollection Parts { get; }
         public NXOpen.Preferences.SessionPreferences Preferences { get; } = new NXOpen.Preferences.SessionPreferences();
@@ -403,8 +413,10 @@ namespace NXOpen
                             last = part.Add(body, false);
                             break;
                         case "face":
-                            double[] xyz = Numbers(f, 1).ToArray();
-                            body.faces.Add(Enumerable.Range(0, xyz.Length / 3).Select(i => xyz.Skip(3 * i).Take(3).ToArray()).ToArray());
+                            string kind = f[1] == "disc" || f[1] == "cylinder" ? f[1] : "polygon";
+                            double[] xyz = Numbers(f, kind == "polygon" ? 1 : 2).ToArray();
+                            body.faceData.Add(Tuple.Create(kind, xyz));
+                            body.faces.AddRange(Face.Facets(kind, xyz));
                             break;
                         case "line":
                         case "arc":

@@ -293,9 +293,16 @@ namespace NXOpen.UF
     {
         public void AskBodyType(Tag body, out int type) => type = Nx.Get<Body>(body).sheet ? UFConstants.UF_MODL_SHEET_BODY : UFConstants.UF_MODL_SOLID_BODY;
 
-        // Distance between the bodies' boxes; a Null object with a given guess stands for that point.
+        // Distance between the bodies' boxes (a face and a point: the exact distance); a Null object with a given guess
+        // stands for that point.
         public void AskMinimumDist(Tag obj1, Tag obj2, int guess1Given, double[] guess1, int guess2Given, double[] guess2, out double distance, double[] point1, double[] point2)
         {
+            if (obj2 == Tag.Null && guess2Given != 0 && NXOpen.Utilities.NXObjectManager.Get(obj1) is Face face)
+            {
+                distance = face.Distance(guess2, point1);
+                Array.Copy(guess2, point2, 3);
+                return;
+            }
             Box a = BoxOf(obj1, guess1Given, guess1), b = BoxOf(obj2, guess2Given, guess2);
             double sum = 0;
             for (int i = 0; i < 3; i++)
@@ -376,7 +383,10 @@ namespace NXOpen.UF
 
     public class UFUi
     {
-        public IntPtr GetDefaultParent() => IntPtr.Zero;   // the stand-in has no main window to parent dialogs
+        // NX's main window, which parents the add-ins' windows: the stand-in's is a plain window, made on the first call
+        // (on the calling thread) and never shown.
+        static System.Windows.Forms.Form main;
+        public IntPtr GetDefaultParent() => (main ?? (main = new System.Windows.Forms.Form { Text = "NX" })).Handle;
     }
 
     public class UFUndo

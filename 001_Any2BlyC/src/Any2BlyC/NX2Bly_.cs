@@ -326,7 +326,7 @@ namespace NX2Bly3dLib2
             Macro.g_f_f("nxs.Parts.Display.DrawingSheets.ToArray().Length=" + nxs.Parts.Display.DrawingSheets.ToArray().Length);
             for (int i = 0; i < fileNames.Length; i++)
             {
-                fileNames[i] = Path.Combine(System.Environment.GetEnvironmentVariable("TEMP"),"Bly_" + i + ".cgm");
+                fileNames[i] = Path.Combine(Path.GetTempPath(),"Bly_" + i + ".cgm");
 
                 if (TableNameDelegate == null)
                     Nomi[i] = nxs.Parts.Display.DrawingSheets.ToArray()[i].Name;
@@ -341,13 +341,13 @@ namespace NX2Bly3dLib2
 
             // Name of the temporary part that receives the imported sheets. If the old file cannot
             // be deleted, a second name is used.
-            String STemp = Path.Combine(System.Environment.GetEnvironmentVariable("TEMP"), "bly_t22_x_-_.prt");
+            String STemp = Path.Combine(Path.GetTempPath(), "bly_t22_x_-_.prt");
             if (File.Exists(STemp))
                 try
                 {
                     File.Delete(STemp);
                 }
-                catch (Exception) { STemp = Path.Combine(System.Environment.GetEnvironmentVariable("TEMP"), "bly_t33_x_-_.prt"); }
+                catch (Exception) { STemp = Path.Combine(Path.GetTempPath(), "bly_t33_x_-_.prt"); }
             Part Temp = null;
             Tag partTag;
             // Three ways of creating the temporary part are tried in turn, and each failure is
