@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Runtime.CompilerServices;
-using Tricks;
 using MileLin;
 using System.Linq;
 using OpenTK;
@@ -386,7 +385,7 @@ namespace JalvoVo
             {
                 double[] Oball = new double[3];
 
-                Utility.TransformPoint(LoH.O, LoH.parentCube.CDoc.mview, Oball);
+                MELNOTORMath.TransformPoint(LoH.O, LoH.parentCube.CDoc.mview, Oball);
 
                 if (LoH.parentCube.Type != TableType.FASE_MACCHINA)
                 {
@@ -884,10 +883,10 @@ namespace JalvoVo
             // Points are moved from view space into model space with the inverse of mview, because
             // face geometry is stored unrotated. The interference points are moved back with mview
             // below.
-            Utility.invertMatrix(F1.doclist[(int)F1.currentST][idoc].mview, Mc);
-            Utility.TransformPoint(vp1, Mc, vp11);
-            Utility.TransformPoint(vp2, Mc, vp22);
-            Utility.TransformPoint(vp3, Mc, vp33);
+            MELNOTORMath.invertMatrix(F1.doclist[(int)F1.currentST][idoc].mview, Mc);
+            MELNOTORMath.TransformPoint(vp1, Mc, vp11);
+            MELNOTORMath.TransformPoint(vp2, Mc, vp22);
+            MELNOTORMath.TransformPoint(vp3, Mc, vp33);
 
             for (int i = 0; i < 3; ++i)
             {

@@ -568,7 +568,7 @@ namespace JalvoVo
                 if (Utility.FindPlane(x, p1, p2) == true)
                 {
 
-                    Utility.Bonifica_Normale(p1);
+                    MileLin.Utility.Bonifica_Normale(p1);
 
                     x.SetType(1, p1, p2);
 
@@ -734,7 +734,7 @@ namespace JalvoVo
                 
                 int uu = 0;
                 // Lista is null when only testo_ was given, and then ToArray throws.
-                wo.ReadWrml(Lista.ToArray(), path1, lineapareggio, null, F1.RenC, ref uu);
+                Compo = wo.ReadWrml(Lista.ToArray(), path1, lineapareggio, null, F1.RenC, ref uu).RootCompo;
 
                 int x = testo.IndexOf("*ENDOFVRML*");
 

@@ -366,7 +366,7 @@ namespace JalvoVo
             foreach (CFace3d F in Mesh.m_ArrayFace)
             {
                 // Face normals are transformed as vectors, so translation does not move them.
-                Utility.TransformVector(F.m_Normal.m_coords, Mat, F.m_Normal.m_coords);
+                MileLin.MELNOTORMath.TransformVector(F.m_Normal.m_coords, Mat, F.m_Normal.m_coords);
             }
 
             foreach (CVertex3d V in Mesh.m_ArrayVertex)
@@ -374,8 +374,8 @@ namespace JalvoVo
                 if (!VertexMod.Contains(V))
                 {
                     VertexMod.Add(V);
-                    Utility.TransformPoint(V.m_Coord, Mat, V.m_Coord);
-                    Utility.TransformVector(V.m_Normal.m_coords, Mat, V.m_Normal.m_coords);
+                    MileLin.MELNOTORMath.TransformPoint(V.m_Coord, Mat, V.m_Coord);
+                    MileLin.MELNOTORMath.TransformVector(V.m_Normal.m_coords, Mat, V.m_Normal.m_coords);
                 }
             }
 
@@ -471,13 +471,13 @@ namespace JalvoVo
                     // A zero rotation axis cannot be passed to Rotate, so only the translation is
                     // stored.
                     if (Vec.X == 0 && Vec.Y == 0 && Vec.Z == 0)
-                        Utility.Trasform_Matrix4d_to_double(ref MatTransl, CScene.m_Transform_Mat);
+                        MileLin.Wrlm.Trasform_Matrix4d_to_double(ref MatTransl, CScene.m_Transform_Mat);
                     else
                     {
                         MatRota = OpenTK.Matrix4d.Rotate(Vec, T.GetValueRotation());
                         MatRota.Transpose();
                         OpenTK.Matrix4d Temp = OpenTK.Matrix4d.Mult(MatTransl, MatRota);
-                        Utility.Trasform_Matrix4d_to_double(ref Temp, CScene.m_Transform_Mat);
+                        MileLin.Wrlm.Trasform_Matrix4d_to_double(ref Temp, CScene.m_Transform_Mat);
                     }
                 }
 

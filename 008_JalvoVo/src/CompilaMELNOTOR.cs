@@ -32,7 +32,7 @@ namespace JalvoVo
         {
             Piano = P;
 
-            Utility.PlaneEquationFromPointAndVector(P.normal, P.BlyFace.F.baricentro, Eq);
+            MileLin.Utility.PlaneEquationFromPointAndVector(P.normal, P.BlyFace.F.baricentro, Eq);
             Fori = new List<Foro>();
             PR = new double[3];
             O = (double[])P.BlyFace.F.baricentro.Clone();

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using System.IO;
 using MileLin;
 using OpenTK;
-using LicenseChecker;
 namespace JalvoVo
 {
     public class FCSF2 : Form

@@ -1163,12 +1163,12 @@ namespace JalvoVo
 
             OpenTK.Matrix4d newrot = OpenTK.Matrix4d.Rotate(axis, angle_rad);
             
-            OpenTK.Matrix4d oldnew = Utility.Trasform_double_to_Matrix4d(F1.doclist[F1.currentST][num].mview);
+            OpenTK.Matrix4d oldnew = Wrlm.Trasform_double_to_Matrix4d(F1.doclist[F1.currentST][num].mview);
             OpenTK.Matrix4d pos = OpenTK.Matrix4d.Mult(newrot, oldnew);
             pos.M14 = 0;
             pos.M24 = 0;
             pos.M34 = 0;
-            Utility.Trasform_Matrix4d_to_double(ref pos, F1.doclist[F1.currentST][num].mview);
+            Wrlm.Trasform_Matrix4d_to_double(ref pos, F1.doclist[F1.currentST][num].mview);
 
             //repaint e ricalcolo delle facce
             F1.AfterMove(F1.SphereChecked, true, true);

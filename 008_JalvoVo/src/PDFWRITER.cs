@@ -621,7 +621,8 @@ namespace JalvoVo
         {
             Bitmap bmp = F1.GrabScreenshot(F1.RenC, F1.RenC.RenderPanel.Bounds);
 
-            Images.Add(iTextSharp.text.Image.GetInstance(bmp, System.Drawing.Imaging.ImageFormat.Bmp));
+            MemoryStream ms = new MemoryStream(); bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
+            Images.Add(iTextSharp.text.Image.GetInstance(ms.ToArray()));
         }
         private static void SaveImages(ref List<ImagePDF> Images, out List<iTextSharp.text.Image> ImagesPile, OpenGLForm F1)
         {
@@ -1687,7 +1688,8 @@ namespace JalvoVo
                                             }
                                         }
                                     }
-                                    iTextSharp.text.Image istc = iTextSharp.text.Image.GetInstance(flag, System.Drawing.Imaging.ImageFormat.Bmp);
+                                    MemoryStream ms = new MemoryStream(); flag.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
+                                    iTextSharp.text.Image istc = iTextSharp.text.Image.GetInstance(ms.ToArray());
 
 
 

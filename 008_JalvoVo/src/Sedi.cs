@@ -1,4 +1,5 @@
-using GuideLine;
+using GuideLine = JalvoVo;
+using GuideBuilder = JalvoVo;
 using System.Collections.Generic;
 
 namespace JalvoVo

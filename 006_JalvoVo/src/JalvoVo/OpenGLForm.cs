@@ -24,7 +24,7 @@ namespace JalvoVo
         private ImageList imageList2;
 
         public string DirJalvoVo;
-        readonly List <CMeshDoc> doclist = new List<CMeshDoc> ();
+        public List <CMeshDoc>[] doclist = Liste<CMeshDoc>();
 		readonly List <CMeshDoc> breillist = new List<CMeshDoc>();
 
         IntPtr m_hDC = IntPtr.Zero ;
@@ -50,7 +50,6 @@ namespace JalvoVo
 		double xaxis=0.0;
 		double yaxis=0.0;
 		double zaxis=0.0;
-		float zoom = (float)0.1;
 		float dx;
 		float dy;
 		float xx = 0;
@@ -62,7 +61,7 @@ namespace JalvoVo
 		bool selectface = false ;
 		bool parpas = false;
 		bool distancefound = false ;
-		bool _3Dmode=false;
+		public bool _3Dmode=false;
 		double xtrans2=0.0;
 		double ytrans2=10.0;
 		double ztrans2=200.0;
@@ -84,7 +83,6 @@ namespace JalvoVo
 		/// </summary>
 		double piover180= 0.01745329238474369 ;
         unsafe uint* texture = (uint*)Marshal.AllocHGlobal(52);
-        unsafe float* proj = (float*)Marshal.AllocHGlobal(64);
         string sourcepath = AppDomain.CurrentDomain.BaseDirectory;
 		float zoomadd = (float)0.3;
 		float xxadd=0.0f;
@@ -134,7 +132,7 @@ namespace JalvoVo
         private ToolStripMenuItem addObjectToolStripMenuItem;
         private OpenFileDialog openFileDialog1;
         private TreeNode treeNode1;
-        private ContextMenuStrip contextMenuStrip1;
+        public ContextMenuStrip contextMenuStrip1;
         private ToolStripMenuItem addObjectToolStripMenuItem1;
         private ToolStripSeparator toolStripSeparator1;
         private ToolStripMenuItem exitToolStripMenuItem;
@@ -293,7 +291,6 @@ namespace JalvoVo
 		unsafe private void adp()
 		{
             Marshal.FreeHGlobal((IntPtr)texture);
-            Marshal.FreeHGlobal((IntPtr)proj);
             DestroyHandle();
 			Module1.glClear(GL_COLOR_BUFFER_BIT | GL_DEPTH_BUFFER_BIT);
         }
@@ -310,19 +307,19 @@ namespace JalvoVo
 			CMeshDoc mesh = new CMeshDoc();
 
 			// The view is emptied before loading, so a failed load leaves no mesh shown.
-			doclist.Clear();
+			doclist[currentST].Clear();
 			
-			if (mesh.OnOpenDocument(fileName)!=0)
+			if (mesh.OnOpenDocument(this, fileName))
 			{
 				// The name is number + 1 stored as a byte, so it wraps after 255. number is not
 				// reset when doclist is cleared, so names can run ahead of the list positions.
 				mesh.name=(byte)(number+1);
 				number++;
 				if (fileName.Contains(@"\Piastre\"))
-					mesh.is_table = 1;
+					mesh.is_table = true;
 				else
-					mesh.is_object = 1;
-				doclist.Add(mesh);
+					mesh.is_object = true;
+				doclist[currentST].Add(mesh);
 			}
 			Render();
 			// Always returns false, whether or not the load succeeded. U1 marshals the result as a
@@ -341,7 +338,7 @@ namespace JalvoVo
 		}
 		void mouse_Wheel(object sender , System.Windows.Forms.MouseEventArgs e)
 		{
-			float factor;
+			double factor;
 			if (addmachinebool == false && addtablebool == false)
 			{
 				// Each wheel step down multiplies zoom by 0.75, for example 0.1, then 0.075, then
@@ -1357,17 +1354,17 @@ namespace JalvoVo
                 string stepnome;
                 int idx = stepname.LastIndexOf(@"\");
                 stepnome = stepname.Remove(0, idx + 1);
-                if (mesh.OnOpenDocument(stepname) != 0)
+                if (mesh.OnOpenDocument(this, stepname))
 				{
 					mesh.name=(byte)(number+1);
 					number++;
 					// Marks a mesh as a table only when the file sits directly inside a Piastre
 					// folder. VisualizzaWrl instead matches \Piastre\ anywhere in the path.
 					if (stepname.Contains(@"Piastre\" + stepnome))
-						mesh.is_table = 1;
+						mesh.is_table = true;
 					else
-						mesh.is_object = 1;
-					doclist.Add (mesh);
+						mesh.is_object = true;
+					doclist[currentST].Add (mesh);
 				}
 			}
             Render();
@@ -1386,17 +1383,17 @@ namespace JalvoVo
 		{
 			// nameclicked must be between 1 and doclist.Count. The list is indexed at nameclicked
 			// - 1.
-			doclist [(int)(nameclicked-1)].m_Mode = GL_FILL;
+			m_Mode = GL_FILL;
 		}
 
 		private void wireframeToolStripMenuItem_Click(object sender, System.EventArgs e)
 		{
-			doclist [(int)(nameclicked-1)].m_Mode = GL_LINE;
+			m_Mode = GL_LINE;
 		}
 
 		private void vertexToolStripMenuItem_Click(object sender, System.EventArgs e)
 		{
-			doclist [(int)(nameclicked-1)].m_Mode = GL_POINT;
+			m_Mode = GL_POINT;
 		}
 
 		private void selectToolStripMenuItem_Click(object sender, System.EventArgs e)
@@ -1415,9 +1412,9 @@ namespace JalvoVo
 			int i;
 			// Mesh names are 1-based positions in doclist. Every mesh after the removed one is
 			// renumbered down by one before RemoveAt, so name still equals index + 1 afterwards.
-			for(i=(int)nameclicked;i<doclist.Count;i++)
-				doclist[i].name=(byte)(doclist[i].name -1);
-			doclist.RemoveAt((int)nameclicked-1);
+			for(i=(int)nameclicked;i<doclist[currentST].Count;i++)
+				doclist[currentST][i].name=(byte)(doclist[currentST][i].name -1);
+			doclist[currentST].RemoveAt((int)nameclicked-1);
 			treeNode1.Nodes.RemoveAt((int)nameclicked-1);
 			number = number - 1;
             // Keeps the selection pointing at the same mesh. If the removed mesh was selected, the
@@ -1432,7 +1429,7 @@ namespace JalvoVo
 
 		private void unhideAllToolStripMenuItem_Click(object sender, System.EventArgs e)
 		{
-			for (int i=0; i<doclist.Count; i++)
+			for (int i=0; i<doclist[currentST].Count; i++)
 				treeNode1.Nodes [i].Checked =true; 
 		}
 
@@ -1440,7 +1437,7 @@ namespace JalvoVo
 		{
 		}
 
-		private void setCameraToDefaultToolStripMenuItem_Click(object sender, System.EventArgs e)
+		public void setCameraToDefaultToolStripMenuItem_Click(object sender, System.EventArgs e)
 		{
 			yy=0.0f;
 			xx=0.0f;
@@ -1481,18 +1478,14 @@ namespace JalvoVo
 		{
 			// These presets need a selection (nameselected at least 1). They reset parpas and
 			// disable showing distances, because the orientation changed.
-			doclist[(int)(nameselected-1)].xrot =0.0f;
-			doclist[(int)(nameselected-1)].yrot =90.0f;
-			doclist[(int)(nameselected-1)].zrot =0.0f;
+			Ruota(doclist[currentST][(int)(nameselected-1)], 0.0f, 90.0f, 0.0f);
 			parpas = false;
 			showDistancesToolStripMenuItem.Enabled = false ;
 		}
 
 		private void toolStripButton2_Click(object sender, System.EventArgs e)
 		{
-			doclist[(int)(nameselected-1)].xrot =0.0f;
-			doclist[(int)(nameselected-1)].yrot =270.0f;
-			doclist[(int)(nameselected-1)].zrot =0.0f;
+			Ruota(doclist[currentST][(int)(nameselected-1)], 0.0f, 270.0f, 0.0f);
 			parpas = false;
 			showDistancesToolStripMenuItem.Enabled = false ;
 		
@@ -1500,36 +1493,28 @@ namespace JalvoVo
 
 		private void toolStripButton3_Click(object sender, System.EventArgs e)
 		{
-			doclist[(int)(nameselected-1)].xrot =270.0f;
-			doclist[(int)(nameselected-1)].yrot =0.0f;
-			doclist[(int)(nameselected-1)].zrot =0.0f;	
+			Ruota(doclist[currentST][(int)(nameselected-1)], 270.0f, 0.0f, 0.0f);
 			parpas = false;
 			showDistancesToolStripMenuItem.Enabled = false ;
 		}
 
 		private void toolStripButton4_Click(object sender, System.EventArgs e)
 		{
-			doclist[(int)(nameselected-1)].xrot =90.0f;
-			doclist[(int)(nameselected-1)].yrot =0.0f;
-			doclist[(int)(nameselected-1)].zrot =0.0f;	
+			Ruota(doclist[currentST][(int)(nameselected-1)], 90.0f, 0.0f, 0.0f);
 			parpas = false;
 			showDistancesToolStripMenuItem.Enabled = false ;
 		}
 
 		private void toolStripButton5_Click(object sender, System.EventArgs e)
 		{
-			doclist[(int)(nameselected-1)].xrot =0.0f;
-			doclist[(int)(nameselected-1)].yrot =0.0f;
-			doclist[(int)(nameselected-1)].zrot =0.0f;
+			Ruota(doclist[currentST][(int)(nameselected-1)], 0.0f, 0.0f, 0.0f);
 			parpas = false;
 			showDistancesToolStripMenuItem.Enabled = false ;
 		}
 
 		private void toolStripButton6_Click(object sender, System.EventArgs e)
 		{
-			doclist[(int)(nameselected-1)].xrot =180.0f;
-			doclist[(int)(nameselected-1)].yrot =0.0f;
-			doclist[(int)(nameselected-1)].zrot =0.0f;
+			Ruota(doclist[currentST][(int)(nameselected-1)], 180.0f, 0.0f, 0.0f);
 			parpas = false;
 			showDistancesToolStripMenuItem.Enabled = false ;
 		}
@@ -1881,8 +1866,8 @@ namespace JalvoVo
             if (tableover >= 0 && tableover < table.Count)
             {
                 addtablebool = addmachinebool = false;
-                doclist.Clear();
-                doclist.Add(table[tableover]);
+                doclist[currentST].Clear();
+                doclist[currentST].Add(table[tableover]);
             }
 
         }
