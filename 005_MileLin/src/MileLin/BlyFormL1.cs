@@ -621,9 +621,9 @@ namespace MileLin {
                 }
             }
             // The hook may clear contextMenuStrip1On to stop the menu from opening.
-            if(R.contextMenuStrip1On) {
-                contextMenuStrip1.Show();
-            } else {
+            // Otherwise the menu is let open: it is already opening here (.NET ignores a nested
+            // Show, Mono raises Opening again without end).
+            if(!R.contextMenuStrip1On) {
                 e.Cancel = true;
             }
         }
@@ -655,6 +655,9 @@ namespace MileLin {
             if(R.BTC != null) {
                 R.BTC.Deselect(R.SelectedComponents);
                 R.BTC.UpdateTreeview();
+            } else {
+                // As isolate does: the plain tree is rebuilt so the hidden components lose their tick.
+                R.CompilaTreeView();
             }
             if(R.SelectedModels != null) {
                 R.SelectedModels.Clear();
@@ -662,6 +665,8 @@ namespace MileLin {
             if(R.SelectedComponents != null) {
                 R.SelectedComponents.Clear();
             }
+            // The faces and bodies of the hidden objects leave the derived lists too.
+            R.ClearSelectionPlus();
             R.Assy.RootCompo.Ftrans = null;
             R.Render();
         }
@@ -997,8 +1002,11 @@ namespace MileLin {
             if(R.LS == null) {
                 R.LS = new LiveSectioning(R);
             } else {
+                SectionForm sf = R.LS.SF;
                 R.LS.Dispose();
                 R.LS = null;
+                // Its panel goes with it.
+                sf.Close();
             }
             R.Render();
         }

@@ -40,6 +40,14 @@ namespace MileLin
             AggiungiBottone("RightViewButton", "Right", Resources.right, ref y, OrientView);
             AggiungiBottone("TrimetricViewButton", "Trimetric", Resources.trimetric, ref y, OrientView);
             AggiungiBottone("IsometicViewButton", "Isometric", Resources.isometric, ref y, OrientView);
+            // The two buttons UndoManager enables and disables (undoB, redoB), beside Open: they
+            // step through the configurations the assembly stored after each move or removal.
+            UndoManager.undoB = new Button() { Name = "undoB", Text = "Undo", Location = new Point(90, 5), Size = new Size(60, 28) };
+            UndoManager.redoB = new Button() { Name = "redoB", Text = "Redo", Location = new Point(155, 5), Size = new Size(60, 28) };
+            UndoManager.undoB.Click += delegate { AnnullaRipeti(false); };
+            UndoManager.redoB.Click += delegate { AnnullaRipeti(true); };
+            RenderPanel.Controls.Add(UndoManager.undoB);
+            RenderPanel.Controls.Add(UndoManager.redoB);
             CheckBox pin = new CheckBox() { Name = "pinUnpin", Text = "Pin", Appearance = Appearance.Button, Size = new Size(36, 24), Location = new Point(ClientSize.Width - 40, y), Anchor = AnchorStyles.Top | AnchorStyles.Right };
             RenderPanel.Controls.Add(pin);
             Controls.Add(RenderPanel);
@@ -59,6 +67,19 @@ namespace MileLin
             B.Click += click;
             RenderPanel.Controls.Add(B);
             y += 38;
+        }
+
+        /// <summary>
+        /// Loads the configuration before (or after) the current one and shows it, with the
+        /// selection emptied: its components are rebuilt.
+        /// </summary>
+        void AnnullaRipeti(bool ripeti)
+        {
+            if (R.Assy == null) return;
+            if (!(ripeti ? R.Assy.UM.Redo(R.Assy) : R.Assy.UM.Undo(R.Assy))) return;
+            R.ClearSelectedObjects();
+            R.CompilaTreeView();
+            R.Render();
         }
 
         void openPanel1B_Click(object sender, EventArgs e)

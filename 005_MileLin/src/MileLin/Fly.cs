@@ -37,9 +37,9 @@ namespace MileLin
             RotateRadioButton = new RadioButton() { Text = "Rotate", Location = new Point(5, 36), AutoSize = true };
             tipo.Controls.AddRange(new Control[] { TranslateRadioButton, RotateRadioButton });
             GroupBox asse = new GroupBox() { Location = new Point(110, 0), Size = new Size(105, 60) };
-            radioButton3 = new RadioButton() { Text = "X", Location = new Point(5, 24), AutoSize = true, Checked = true };
-            radioButton4 = new RadioButton() { Text = "Y", Location = new Point(38, 24), AutoSize = true };
-            radioButton5 = new RadioButton() { Text = "Z", Location = new Point(71, 24), AutoSize = true };
+            radioButton3 = new RadioButton() { Text = "X", Location = new Point(5, 24), Size = new Size(32, 20), Checked = true };
+            radioButton4 = new RadioButton() { Text = "Y", Location = new Point(38, 24), Size = new Size(32, 20) };
+            radioButton5 = new RadioButton() { Text = "Z", Location = new Point(71, 24), Size = new Size(32, 20) };
             asse.Controls.AddRange(new Control[] { radioButton3, radioButton4, radioButton5 });
             XT = new TextBox() { Location = new Point(5, 65), Width = 68, ReadOnly = true };
             YT = new TextBox() { Location = new Point(76, 65), Width = 68, ReadOnly = true };

@@ -608,6 +608,8 @@ namespace MileLin {
                     SMR.FRLTrans.Clear();
                     return;
                 }
+                // The caps lie on the cutting plane itself, so they are drawn with the clip off.
+                GL.Disable(EnableCap.ClipPlane0);
                 foreach (FacciaBlyR FBR in SMR.FRLTrans) {
                     GL.PushMatrix();
                     GL.MultMatrix(FBR.MR.CR.Mat);
@@ -622,6 +624,7 @@ namespace MileLin {
                         FBR.RenderLoopsFacciaBly();
                     GL.PopMatrix();
                 }
+                GL.Enable(EnableCap.ClipPlane0);
 
             }
         }

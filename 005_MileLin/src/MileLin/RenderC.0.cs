@@ -168,6 +168,8 @@ namespace MileLin
             {
                 GL.ClearColor(backgroundcolor[0], backgroundcolor[1], backgroundcolor[2], 1f);
                 GL.Clear(ClearBufferMask.ColorBufferBit | ClearBufferMask.DepthBufferBit);
+                // The selection / zoom window rectangle (RenderVariePost) turns depth testing off.
+                GL.Enable(EnableCap.DepthTest);
                 GL.MatrixMode(MatrixMode.Modelview);
                 GL.LoadIdentity();
                 if (BackGroundColors != null) RenderBackGroundColor();

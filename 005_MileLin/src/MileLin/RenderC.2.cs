@@ -449,7 +449,9 @@ namespace MileLin
 
             // OwnerDrawAll means treeView1_DrawNode must paint each node completely, including
             // text and icons.
-            T.DrawMode = System.Windows.Forms.TreeViewDrawMode.OwnerDrawAll;
+            // Mono's TreeView draws only the label of an OwnerDrawAll node left to DrawDefault (no
+            // check boxes, lines or selection), so there the tree is drawn normally.
+            T.DrawMode = Type.GetType("Mono.Runtime") != null ? TreeViewDrawMode.Normal : TreeViewDrawMode.OwnerDrawAll;
             T.DrawNode += new System.Windows.Forms.DrawTreeNodeEventHandler(this.treeView1_DrawNode);
             T.AfterCheck += new System.Windows.Forms.TreeViewEventHandler(this.treeView1_AfterCheck);
             T.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.treeView1_AfterSelect);

@@ -770,8 +770,14 @@ namespace MileLin
             float[] p0Light1 = new float[] { -los, los, los, 1f };
             float[] p0Light2 = new float[] { los, los, los, 1f };
 
+            // Placed in eye space, as InitGL places them: under a turned view's matrix they would
+            // turn with the model and light it from behind.
+            GL.MatrixMode(MatrixMode.Modelview);
+            GL.PushMatrix();
+            GL.LoadIdentity();
             GL.Light(LightName.Light0, LightParameter.Position, p0Light1);
             GL.Light(LightName.Light1, LightParameter.Position, p0Light2);
+            GL.PopMatrix();
         }
 
         public void AdattaArea(double[] box)
@@ -1078,6 +1084,12 @@ namespace MileLin
             // passed to the new instance along with the temporary input file.
             P.StartInfo.Arguments = "\"" + RandomFile + "\" -delInput";
             P.StartInfo.FileName = Application.ExecutablePath;
+            // Under Mono the .exe is no native program: mono runs it.
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                P.StartInfo.Arguments = "\"" + P.StartInfo.FileName + "\" " + P.StartInfo.Arguments;
+                P.StartInfo.FileName = "mono";
+            }
 
             P.Start();
             Assy.SetDisplayPart(TR);

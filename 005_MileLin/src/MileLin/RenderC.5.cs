@@ -706,7 +706,7 @@ namespace MileLin
             Z = new double[3] { 0, 0, 1 };
             // Anchors the axis indicator 50 units in from the bottom-left corner and just in front
             // of the near end, at diagonale minus 47.
-            centro = new double[] { -(RenderPanel_.Width / 2 - 50f), -(RenderPanel_.Height / 2 - 50), diagonale - offset };
+            centro = new double[] { -(Width / 2 - 50f), -(Height / 2 - 50), diagonale - offset };
 
 
 

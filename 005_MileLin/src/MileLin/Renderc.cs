@@ -686,9 +686,9 @@ namespace MileLin
                     return;
                 }
             }
-            // This calls the double overload with full opacity 1. The int 1 converts to double
-            // because that overload is the better match.
-            ShowSB(1);
+            // This calls the double overload with full opacity 1 (an int 1 would pick the timer
+            // overload and start the timer again, so the window would never show).
+            ShowSB(1.0);
             RenderPanel.Focus();
             if (SB != null) SB.RefreshList(OA);
         }

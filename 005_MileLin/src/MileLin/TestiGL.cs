@@ -200,10 +200,14 @@ namespace MileLin
                 st = new Stopwatch();
                 st.Start();
                 gpi.NextSubpath(out startPathIndex, out endPathIndex, out isClosed);
-                // Walks runs of the same point type until the end of this subpath is reached.
-                do
+                // Walks runs of the same point type until the end of this subpath is reached; each
+                // run starts on the last point of the one before. The runs are read from the
+                // point types: Mono's NextPathType runs past the end of the subpath.
+                byte[] tipi = gp.PathTypes;
+                for (startIndex = startPathIndex; startIndex < endPathIndex; startIndex = endIndex)
                 {
-                    gpi.NextPathType(out pathTypeValue, out startIndex, out endIndex);
+                    pathTypeValue = (byte)(tipi[startIndex + 1] & (byte)PathPointType.PathTypeMask);
+                    for (endIndex = startIndex + 1; endIndex < endPathIndex && (tipi[endIndex + 1] & (byte)PathPointType.PathTypeMask) == pathTypeValue; endIndex++) ;
                     PathPointType pathType = (PathPointType)pathTypeValue;
 
                     if (pathType == PathPointType.Line)
@@ -211,7 +215,6 @@ namespace MileLin
                     else if (pathType == PathPointType.Bezier)
                         CreateSplinePath(gp, ElencoCurve, mat, H, startIndex, endIndex);
                 }
-                while (endPathIndex != endIndex);
 
                 // Closed subpaths get a closing segment from last point back to first, unless the
                 // two already coincide.

@@ -210,9 +210,12 @@ namespace MileLin
             StringBuilder l = new StringBuilder();
             foreach (BTQuotes Q in R.QuotesToShow)
             {
+                // The measured points, where the extension lines start: LeggiQuote sets the
+                // dimension line off them again.
+                double[] s = Q.ExtL1.pl.start, e = Q.ExtL2.pl.start;
                 string L = "QT" + "§" +
-                    Q.L.start[0] + ";" + Q.L.start[1] + ";" + Q.L.start[2] + "§" +
-                    Q.L.end[0] + ";" + Q.L.end[1] + ";" + Q.L.end[2] + "§" +
+                    s[0] + ";" + s[1] + ";" + s[2] + "§" +
+                    e[0] + ";" + e[1] + ";" + e[2] + "§" +
                     Q.NoteText + "§" +
                     Q.color[0] + ";" + Q.color[1] + ";" + Q.color[2] + ";" + Q.color[3] + "§" +
                     Q.isVisible;
