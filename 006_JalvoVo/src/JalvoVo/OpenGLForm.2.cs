@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -77,25 +76,230 @@ namespace JalvoVo
         }
 
         /// <summary>
-        /// The right panel becomes RenC's view: RenC makes its OpenGL context and takes its mouse
-        /// (rotate, pan, zoom, pick).
+        /// The right panel gets RenC's OpenGL context (an X11 one under Mono) and RenC draws the
+        /// scene on it: the documents of the set-up as components of one assembly (scena). The
+        /// form's own mouse handlers move the camera, so RenC is not given the panel's events.
         /// </summary>
         void InitGL()
         {
             BestSizeCombo.Items.AddRange(new object[] { "M6", "M8", "M10", "M12", "M16", "M24", "M30" });
             BestSizeCombo.SelectedIndex = 4;
-            RenC.RenderPanel = splitContainer1.Panel2;
             RenC.SetPanel2(splitContainer1.Panel2.Handle);
+            GL.Enable(EnableCap.Normalize);
+            // Assy2 fits the view to the empty scene: the camera set by the form stays.
+            double z = zoom;
+            double[] p = (double[])proj.Clone();
+            RenC.Assy2 = scena = Assieme("Configuratore DRARIRA");
+            RenC.zoom = z;
+            RenC.proj = p;
+            libreria = Assieme("Libreria");
+            treeNode1 = new TreeNode("Environment");
+            RenC.AfterRenderFunc = Riquadro;
+            splitContainer1.Panel2.MouseClick += MenuOggetto;
+        }
+
+        AssemblyBly scena, libreria;
+        readonly List<CMeshDoc> inScena = new List<CMeshDoc>(), inLibreria = new List<CMeshDoc>();
+
+        static AssemblyBly Assieme(string nome)
+        {
+            AssemblyBly A = new AssemblyBly(nome);
+            A.PLL.Add(new List<ParteBly> { new ParteBly(nome) });
+            A.UM.disabled = true;
+            A.SetDisplayPart(A.PLL[0][0]);
+            return A;
         }
 
         /// <summary>
-        /// Draws the scene in the chosen polygon mode.
+        /// Draws the scene: the documents of the set-up (a hidden one, unchecked in treeNode1, is
+        /// left out, the selected one has its box drawn), seen through proj turned by the pending
+        /// mouse rotation (xx, yy) and moved by the pending pan (dx, dy), with the orthographic
+        /// size zoom. While a library is browsed its items are drawn instead, in a row, each turned
+        /// by xxadd, yyadd, the row scaled by zoomadd; the item under the mouse is tableover.
         /// </summary>
         void Render()
         {
-            RenC.ReSizeGLScene(splitContainer1.Panel2.ClientSize.Width, splitContainer1.Panel2.ClientSize.Height, false);
+            if (scena == null) return;
+            bool sfoglia = addtablebool || addmachinebool;
+            double z = RenC.zoom;
+            double[] p = RenC.proj;
+            int W = splitContainer1.Panel2.ClientSize.Width, H = splitContainer1.Panel2.ClientSize.Height;
+            if (sfoglia)
+            {
+                List<ComponenteBlyR> voci = MostraLibreria(addmachinebool ? machinelist : tablelist, W, H);
+                RenC.ReSizeGLScene(W, H, false);
+                tableover = Sotto(voci, (int)curx, (int)cury);
+                riquadro = tableover >= 0 ? voci[tableover] : null;
+            }
+            else
+            {
+                AggiornaScena();
+                RenC.TempAssy = null;
+                RenC.xx += xx; RenC.yy += yy; RenC.dx += dx; RenC.dy += dy;
+                xx = yy = dx = dy = 0;
+                RenC.ReSizeGLScene(W, H, false);
+                riquadro = nameselected > 0 && nameselected <= doclist[currentST].Count ? doclist[currentST][(int)nameselected - 1].Compo : null;
+            }
             GL.PolygonMode(MaterialFace.FrontAndBack, (PolygonMode)m_Mode);
             RenC.Render();
+            GL.PolygonMode(MaterialFace.FrontAndBack, PolygonMode.Fill);
+            if (sfoglia) { RenC.zoom = z; RenC.proj = p; }
+        }
+
+        ComponenteBlyR riquadro;
+
+        /// <summary>
+        /// After the scene (RenC.AfterRenderFunc): the box of riquadro, the library item under the
+        /// mouse or the selected document, in red, along the scene axes and a little larger than the
+        /// component so that it shows around it.
+        /// </summary>
+        void Riquadro()
+        {
+            if (riquadro == null) return;
+            double[] b = { double.MaxValue, double.MaxValue, double.MaxValue, double.MinValue, double.MinValue, double.MinValue };
+            riquadro.CalcolaIngombroParte(MELNOTORMath.IdentiMat(), b);
+            for (int k = 0; k < 3 && b[0] <= b[3]; k++)
+            {
+                double m = (b[3 + k] - b[k]) * 0.03 + 1;
+                b[k] -= m;
+                b[3 + k] += m;
+            }
+            GL.Disable(EnableCap.Texture2D);
+            GL.Color3(1f, 0f, 0f);
+            GL.LoadMatrix(RenC.proj);
+            MileLin.gluHelper.DrawBox(b);
+        }
+
+        /// <summary>
+        /// Makes the scene hold the documents of doclist[currentST], in order. A document not yet
+        /// in it is taken in through CMeshDoc.ImportData and replaced in doclist by the imported
+        /// one, whose component (Compo) is its instance in the scene. treeNode1 keeps a checked
+        /// node per document, in the same order.
+        /// </summary>
+        void AggiornaScena()
+        {
+            List<CMeshDoc> docs = doclist[currentST];
+            if (!System.Linq.Enumerable.SequenceEqual(docs, inScena))
+            {
+                List<ComponenteBly> C = new List<ComponenteBly>();
+                for (int i = 0; i < docs.Count; i++)
+                {
+                    if (inScena.Contains(docs[i])) { C.Add(docs[i].Compo.C); continue; }
+                    CMeshDoc importato = new CMeshDoc();
+                    C.Add(importato.ImportData(docs[i]));
+                    docs[i] = importato;
+                }
+                RenC.ClearSelectedObjects();
+                Componi(scena, C);
+                List<TreeNode> nodi = new List<TreeNode>();
+                for (int i = 0; i < docs.Count; i++)
+                {
+                    docs[i].Compo = scena.RootCompo.ChildrenBly2[i];
+                    TreeNode n = null;
+                    foreach (TreeNode t in treeNode1.Nodes) if (t.Tag == docs[i]) n = t;
+                    nodi.Add(n ?? new TreeNode(docs[i].wrmlFilename) { Tag = docs[i], Checked = true });
+                }
+                treeNode1.Nodes.Clear();
+                treeNode1.Nodes.AddRange(nodi.ToArray());
+                inScena.Clear();
+                inScena.AddRange(docs);
+            }
+            for (int i = 0; i < docs.Count && i < treeNode1.Nodes.Count; i++)
+                docs[i].is_hidden = !treeNode1.Nodes[i].Checked;
+        }
+
+        /// <summary>
+        /// The components C become the only children of the assembly's root part, and its render
+        /// tree is built again.
+        /// </summary>
+        static void Componi(AssemblyBly A, List<ComponenteBly> C)
+        {
+            ParteBly radice = A.PLL[0][0];
+            radice.ChildrenBly.Clear();
+            A.PLL[0].RemoveRange(1, A.PLL[0].Count - 1);
+            foreach (ComponenteBly c in C)
+            {
+                c.OwningPart = radice;
+                radice.ChildrenBly.Add(c);
+                if (!A.PLL[0].Contains(c.Part)) A.PLL[0].Add(c.Part);
+            }
+            radice.RootCompo = null;
+            A.SetDisplayPart(radice);
+        }
+
+        /// <summary>
+        /// Shows the library items instead of the scene: each one scaled to a cell of 100, the
+        /// cells 130 apart in a row (moved up by menuytrans), each item turned about its centre by
+        /// xxadd and yyadd; at zoomadd 0.3 the row fills the panel (W by H). Returns the items'
+        /// components in list order.
+        /// </summary>
+        List<ComponenteBlyR> MostraLibreria(List<CMeshDoc> lista, int W, int H)
+        {
+            if (!System.Linq.Enumerable.SequenceEqual(lista, inLibreria))
+            {
+                Componi(libreria, lista.ConvertAll(d => new ComponenteBly(d.Compo.C.Part)));
+                inLibreria.Clear();
+                inLibreria.AddRange(lista);
+            }
+            OpenTK.Matrix4d r = OpenTK.Matrix4d.CreateRotationX(xxadd * Math.PI / 180) * OpenTK.Matrix4d.CreateRotationY(yyadd * Math.PI / 180);
+            double[] rot = new double[16];
+            Wrlm.Trasform_Matrix4d_to_double(ref r, rot);
+            for (int i = 0; i < lista.Count; i++)
+            {
+                double[] box = { double.MaxValue, double.MaxValue, double.MaxValue, double.MinValue, double.MinValue, double.MinValue };
+                lista[i].Compo.CalcolaIngombroParte(MELNOTORMath.IdentiMat(), box);
+                double lato = Math.Max(box[3] - box[0], Math.Max(box[4] - box[1], box[5] - box[2]));
+                double[] centro = MELNOTORMath.IdentiMat(), scala = MELNOTORMath.IdentiMat(), cella = MELNOTORMath.IdentiMat();
+                for (int k = 0; k < 3; k++)
+                {
+                    centro[12 + k] = box[0] < box[3] ? -(box[k] + box[3 + k]) / 2 : 0;
+                    scala[k * 5] = lato > 0 ? 100 / lato : 1;
+                }
+                cella[12] = (i - (lista.Count - 1) / 2.0) * 130;
+                cella[13] = menuytrans;
+                double[] m = MELNOTORMath.MultMat(MELNOTORMath.MultMat(MELNOTORMath.MultMat(centro, scala), rot), cella);
+                Array.Copy(m, libreria.PLL[0][0].ChildrenBly[i].Mat, 16);
+            }
+            RenC.TempAssy = libreria;
+            RenC.proj = MELNOTORMath.IdentiMat();
+            RenC.zoom = zoomadd / 0.3 * 130 * Math.Max(Math.Max(lista.Count, 1) / (double)Math.Max(W, 1), 1.0 / Math.Max(H, 1));
+            return libreria.RootCompo.ChildrenBly2;
+        }
+
+        /// <summary>
+        /// The index of the component whose box, as drawn, holds the panel point (x, y); the
+        /// smallest such box wins. -1 when there is none.
+        /// </summary>
+        int Sotto(List<ComponenteBlyR> lista, int x, int y)
+        {
+            int trovato = -1;
+            double area = double.MaxValue;
+            for (int i = 0; i < lista.Count; i++)
+            {
+                double[] b = { double.MaxValue, double.MaxValue, double.MaxValue, double.MinValue, double.MinValue, double.MinValue };
+                lista[i].CalcolaIngombroParte(RenC.proj, b);
+                double x0 = b[0] / RenC.zoom + RenC.Width / 2, x1 = b[3] / RenC.zoom + RenC.Width / 2;
+                double y0 = RenC.Height / 2 - b[4] / RenC.zoom, y1 = RenC.Height / 2 - b[1] / RenC.zoom;
+                if (x >= x0 && x <= x1 && y >= y0 && y <= y1 && (x1 - x0) * (y1 - y0) < area)
+                {
+                    trovato = i;
+                    area = (x1 - x0) * (y1 - y0);
+                }
+            }
+            return trovato;
+        }
+
+        /// <summary>
+        /// Right click on the view: on a document its menu (contextMenuStrip2, for nameclicked),
+        /// elsewhere the menu of the whole scene (contextMenuStrip1).
+        /// </summary>
+        void MenuOggetto(object sender, MouseEventArgs e)
+        {
+            if (e.Button != MouseButtons.Right || addtablebool || addmachinebool) return;
+            AggiornaScena();
+            List<ComponenteBlyR> compo = doclist[currentST].ConvertAll(d => d.Compo);
+            nameclicked = (uint)(Sotto(compo, e.X, e.Y) + 1);
+            (nameclicked > 0 ? contextMenuStrip2 : contextMenuStrip1).Show(splitContainer1.Panel2, e.Location);
         }
 
         public void LoadLib()
@@ -305,11 +509,12 @@ namespace JalvoVo
         }
 
         /// <summary>
-        /// The order page of the maker (from the BOM) or its tips page.
+        /// Click of the tips, news and order buttons of the fuller configurator window (BOM
+        /// forwards its order button here). The pages they would open are named nowhere in the
+        /// project, so the click opens nothing.
         /// </summary>
         public void TipsButton_Click(object sender, EventArgs e)
         {
-            Process.Start(sender == OrderButton ? "https://www.northbeam.example/order" : "https://www.northbeam.example/tips");
         }
 
         // Camera presets: the rows are the scene directions that point right, up and towards the

@@ -315,7 +315,7 @@ namespace JalvoVo
 				// reset when doclist is cleared, so names can run ahead of the list positions.
 				mesh.name=(byte)(number+1);
 				number++;
-				if (fileName.Contains(@"\Piastre\"))
+				if (fileName.Replace('/', '\\').Contains(@"\Piastre\"))
 					mesh.is_table = true;
 				else
 					mesh.is_object = true;
@@ -398,6 +398,8 @@ namespace JalvoVo
 			// event.
 			xxx=e.X;
 			yyy=e.Y;
+			curx=(uint)e.X;
+			cury=(uint)e.Y;
 			Render();
 		}
 		protected void ReSizeGLScene3D(int width,int height)
@@ -709,6 +711,8 @@ namespace JalvoVo
             // 
             this.removToolStripMenuItem.Name = "removToolStripMenuItem";
             this.removToolStripMenuItem.Size = new System.Drawing.Size(141, 22);
+            this.removToolStripMenuItem.Text = "Remove";
+            this.removToolStripMenuItem.Click += new System.EventHandler(this.removToolStripMenuItem_Click);
             // 
             // findDistancesToolStripMenuItem
             // 
@@ -1352,7 +1356,7 @@ namespace JalvoVo
                     stepname = Path.ChangeExtension(openFileDialog1.FileName, "wrl");
                 }
                 string stepnome;
-                int idx = stepname.LastIndexOf(@"\");
+                int idx = stepname.Replace('/', '\\').LastIndexOf(@"\");
                 stepnome = stepname.Remove(0, idx + 1);
                 if (mesh.OnOpenDocument(this, stepname))
 				{
@@ -1360,7 +1364,7 @@ namespace JalvoVo
 					number++;
 					// Marks a mesh as a table only when the file sits directly inside a Piastre
 					// folder. VisualizzaWrl instead matches \Piastre\ anywhere in the path.
-					if (stepname.Contains(@"Piastre\" + stepnome))
+					if (stepname.Replace('/', '\\').Contains(@"Piastre\" + stepnome))
 						mesh.is_table = true;
 					else
 						mesh.is_object = true;
@@ -1441,6 +1445,7 @@ namespace JalvoVo
 		{
 			yy=0.0f;
 			xx=0.0f;
+			Vista(1, 0, 0, 0, 1, 0);
 		}
 
 
@@ -1847,7 +1852,7 @@ namespace JalvoVo
             jalvovodir = jalvovodir.Trim(trimchar);
             // Goes one level above DirJalvoVo. For example, C:\App\JALVOVO gives
             // C:\App\EvmerelRoom\DRARIRAEvmerelRoom.exe.
-            jalvovodir = jalvovodir.Substring(0, jalvovodir.LastIndexOf('\\'));
+            jalvovodir = jalvovodir.Substring(0, jalvovodir.LastIndexOf(Path.DirectorySeparatorChar));
             Process myP = new Process();
             ProcessStartInfo mySI = new ProcessStartInfo(Path.Combine(jalvovodir, @"EvmerelRoom\DRARIRAEvmerelRoom.exe"));
             myP.StartInfo = mySI;
