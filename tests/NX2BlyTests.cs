@@ -46,6 +46,8 @@ public class NX2BlyTests : IDisposable
 
         AssemblyBly bly = new AssemblyBly(Path.ChangeExtension(prt, ".bly"));
         bly.ReadFile();
+        // ReadFile builds the loops on a thread of its own: wait for it
+        ((System.Threading.Thread)typeof(AssemblyBly).GetField("FinisciET", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bly)).Join();
         ParteBly part = bly.PLL[0].Single();
         Assert.Equal("BLOCK", part.partName);
         FacciaBly[] faces = part.MB.Single().AllFaces;
