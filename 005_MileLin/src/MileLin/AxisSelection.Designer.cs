@@ -1,14 +1,6 @@
 using System.Windows.Forms;
 using OpenTK;
-using Utility;
-using Globals;
-using Snaps;
-using CAMTool;
 using OpenTK.Graphics.OpenGL;
-using bgs;
-using BlySnapLibrary;
-using BlyNodeGraph;
-using BlyArtworkCurve;
 
 
 namespace MileLin

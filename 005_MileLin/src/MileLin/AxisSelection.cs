@@ -2,26 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using Utility;
-using Globals;
-using CAMTool;
+using static MileLin.Utility;
 using OpenTK;
 using OpenTK.Graphics.OpenGL;
-using BlySnapLibrary;
-using BlyNodeGraph;
-using bgs3D;
-using commonLibrary;
 using NX2Bly3dLib2;
 using System.Drawing;
-using BlyArtworkCurve;
-using BlyArtworkSurface;
-using gip;
-using bsmd.mathUtils;
 using MileLin.Properties;
 
 using System.Threading;
 
-using bgs;
 
 namespace MileLin
 {
@@ -76,7 +65,7 @@ namespace MileLin
                 if (FRL[i].type == 1)
                 {
 
-                    if ((FRL[i] as EdgeR).ER.E.CBly == null || ((FRL[i] as EdgeR).ER.E.CBly.type == CurveTypes.Point))
+                    if ((FRL[i] as TraceEdgeR).ER.E.CBly == null || ((FRL[i] as TraceEdgeR).ER.E.CBly.type == CurveTypes.Point))
                     {
                         FRL.RemoveAt(i);
                         continue;

@@ -77,7 +77,7 @@ namespace MileLin
                 {
                     // 32bppArgb bitmaps are in BGRA byte order in memory, which matches the Bgra
                     // source format.
-                    GL.TexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.CompressedRgbaArb, bmpData.Width, bmpData.Height, 0, OpenTK.Graphics.OpenGL.PixelFormat.Bgra, PixelType.UnsignedByte, bmpData.Scan0);
+                    GL.TexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.CompressedRgba, bmpData.Width, bmpData.Height, 0, OpenTK.Graphics.OpenGL.PixelFormat.Bgra, PixelType.UnsignedByte, bmpData.Scan0);
                 }
                 else
                 {

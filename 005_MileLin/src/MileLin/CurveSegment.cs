@@ -15,7 +15,7 @@ namespace MileLin
     {
         public float t1;
         public float t2;
-        public CurveSegment(float t1_, float[] p1, float t2_, float[] p2):base(p1,p2)
+        public CurveSegment(float t1_, float[] p1, float t2_, float[] p2):base(MELNOTORMath.FloatTodouble(p1),MELNOTORMath.FloatTodouble(p2))
         {
             t1 = t1_;
             t2 = t2_;

@@ -28,6 +28,22 @@ namespace MileLin
 
     public static class BTSurface { public static class SurfaceType { public const int Plane = (int)IDENTITY.PLANE; } }
 
+    public static class SurfaceType
+    {
+        public const int NUBS = Surf.NURBS, PLANE = Surf.PLANE, CYLINDER = Surf.CYLINDER, CONE = Surf.CONE, TORUS = Surf.TORUS,
+            EXTRUDED = Surf.EXTRUDE, REVOLVED = Surf.REVOLVE;
+    }
+
+    /// <summary>
+    /// No curve class has a point code and no reader yields one, so Point is a code no curve carries.
+    /// </summary>
+    public static class CurveTypes { public const int Point = -1, Line = MELNOTORCurveTypes.LINE, Conic = MELNOTORCurveTypes.CONIC; }
+
+    /// <summary>
+    /// Codes of TraceObjR.type (0 face, 1 edge).
+    /// </summary>
+    public static class TraceType { public const int FACE = 0; }
+
     /// <summary>
     /// Torus of major radius R (centre line) and minor radius r (tube) about Axis[2] through
     /// center. u turns about the axis, v about the tube; both are periodic over 2π.

@@ -101,4 +101,39 @@ namespace MileLin
             GL.Enable(EnableCap.Lighting);
         }
     }
+
+    /// <summary>
+    /// Axis arrows of the axis and angle tools (AxisSelection, Angle).
+    /// </summary>
+    public static class UtilityRender
+    {
+        /// <summary>
+        /// Arrow of length len from Point along the unit vector Axis in colour col: an unlit line
+        /// and, on its last fifth, a lit cone, as the handle arrows are drawn. Lighting is left on.
+        /// </summary>
+        public static void RenderAxis(double[] Axis, double[] Point, double len, double[] col)
+        {
+            double[][] V = new double[3][];
+            V[2] = Axis;
+            MELNOTORMath.AxisFromZ(V);
+            // Column-major frame: Axis becomes the local Z, Point the origin.
+            double[] m = MELNOTORMath.IdentiMat();
+            for (int j = 0; j < 3; j++)
+            {
+                m[j] = V[0][j];
+                m[j + 4] = V[1][j];
+                m[j + 8] = V[2][j];
+                m[j + 12] = Point[j];
+            }
+            GL.PushMatrix();
+            GL.MultMatrix(m);
+            GL.Disable(EnableCap.Lighting);
+            GL.Color4(col[0], col[1], col[2], col[3]);
+            gluHelper.DrawLine(new double[3], new double[] { 0, 0, len });
+            GL.Enable(EnableCap.Lighting);
+            GL.Translate(0, 0, len * 0.8);
+            gluHelper.DrawCylinder(len * 0.05, 0, len * 0.2, 10, 1);
+            GL.PopMatrix();
+        }
+    }
 }

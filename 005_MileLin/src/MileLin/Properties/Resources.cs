@@ -68,6 +68,9 @@ namespace MileLin.Properties
         public static Bitmap info { get { return Vuota(32, 32); } }
         public static Bitmap sferaverde { get { return Vuota(32, 32); } }
         public static Bitmap sferarossa { get { return Vuota(32, 32); } }
+        public static Bitmap conoverde { get { return Vuota(32, 32); } }
+        public static Bitmap conorosso { get { return Vuota(32, 32); } }
+        public static Bitmap reverse { get { return Vuota(32, 32); } }
         public static Bitmap endpoint { get { return Vuota(32, 32); } }
         public static Bitmap midpoint { get { return Vuota(32, 32); } }
         public static Bitmap arccenter { get { return Vuota(32, 32); } }
