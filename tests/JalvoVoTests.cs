@@ -162,14 +162,14 @@ namespace Tests
                 Assert.True(d.is_table);
                 Assert.Equal(new double[] { -100, -75, -30, 100, 75, 0 }, Ingombro(d));
 
-                // Circular: the diameter field goes to StepLib as the radius, and D keeps the field.
+                // Circular: a disc of the diameter typed, and D keeps the field.
                 F1.Controls.Find("TableType", true).OfType<ComboBox>().First().SelectedIndex = 2;
-                F1.Controls.Find("WI", true).OfType<NumericUpDown>().First().Value = 100;
+                F1.Controls.Find("WI", true).OfType<NumericUpDown>().First().Value = 250;
                 mel = Path.Combine(F1.DirJalvoVo, "Piastre", "c.melnotor");
                 Rispondi("c.stp");
                 Clicca(F1, "CreateNewTable");
-                Assert.EndsWith("TableType=2\r\nH=30\r\nD=100\r\n}\r\n", File.ReadAllText(mel));
-                Assert.Equal(new double[] { -100, -30, 100, 0 }, Ingombro(Assert.Single(F1.doclist[F1.currentST])).Where((v, i) => i != 1 && i != 4));
+                Assert.EndsWith("TableType=2\r\nH=30\r\nD=250\r\n}\r\n", File.ReadAllText(mel));
+                Assert.Equal(new double[] { -125, -30, 125, 0 }, Ingombro(Assert.Single(F1.doclist[F1.currentST])).Where((v, i) => i != 1 && i != 4));
 
                 // A zero width gives a STEP with no valid directions, which the conversion cannot
                 // read: the command stops there and the window stays disabled.
@@ -242,6 +242,15 @@ namespace Tests
                 // All three are in the scene the view draws.
                 Assert.Equal(3, F1.RenC.Assy.RootCompo.ChildrenBly2.Count);
             }
+        }
+
+        [Fact]
+        public void FileExitClosesTheWindow()
+        {
+            // Closing disposes the window, which frees its buffers once: no second Dispose.
+            OpenGLForm F1 = Finestra();
+            Campo<ToolStripMenuItem>(F1, "exitToolStripMenuItem").PerformClick();
+            Assert.True(F1.IsDisposed);
         }
 
         [Fact]

@@ -404,11 +404,16 @@ namespace Tests
         {
             Button undo = (Button)W.RenderPanel.Controls["undoB"], redo = (Button)W.RenderPanel.Controls["redoB"];
             Assert.False(undo.Enabled);
-            // A move as the handles make it, stored on release as MouseClick does.
-            double[] d = MELNOTORMath.IdentiMat();
-            d[13] = 7;
-            Cubi[0].Transform(Cubi[0].Mat, Cubi[0].Mat, d, TransformMode.RealMove, null);
-            R.Assy.UM.SalvaConfigurazione(R.Assy);
+            // Move from the context menu; its panel shown as a press on the handle shows it; 7
+            // along Y typed and applied.
+            Clicca(Centro(Cubi[0]));
+            Menu("moveToolStripMenuItem").PerformClick();
+            Fly F = ((Handles)typeof(RenderC).GetField("Hndl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(R)).Fly_;
+            F.Show();
+            F.radioButton4.Checked = true;
+            Tutti(F).OfType<TextBox>().Single(t => !t.ReadOnly).Text = "7";
+            Tutti(F).OfType<Button>().Single(b => b.Text == "Apply").PerformClick();
+            Assert.Equal(7, Cubi[0].Mat[13], 6);
             Assert.True(undo.Enabled);
             undo.PerformClick();
             Assert.Equal(0, Cubi[0].Mat[13], 6);

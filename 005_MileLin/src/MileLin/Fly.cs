@@ -22,7 +22,7 @@ namespace MileLin
         /// </summary>
         public BlyDisplayO LastSel;
         /// <summary>
-        /// Amount moved by the panel since the last drag ended.
+        /// Movement not yet recorded as an undo step; a drag's mouse up records it and resets it.
         /// </summary>
         public double delta;
         public RadioButton TranslateRadioButton, RotateRadioButton, radioButton3, radioButton4, radioButton5;
@@ -102,7 +102,9 @@ namespace MileLin
             double[] M_ = H.TotMat;
             foreach (ComponenteBlyR C in H.R.SelectedComponents)
                 C.Transform(M, M_, mv, TransformMode.Undefined, H.PreMat);
-            delta += valore;
+            // Recorded as a drag's mouse up records it, so Undo takes the move back.
+            H.R.Assy.AddAction(H.R, TipoAnimazione.Move, H.R.zoom, H.R.proj, H.R.SelectedComponents, null, -1, 10);
+            H.R.Assy.UM.SalvaConfigurazione(H.R.Assy);
             UpdateXYZ(M_);
             if (H.AfterDeltaChange != null) H.AfterDeltaChange();
             H.R.Render();

@@ -1376,6 +1376,7 @@ namespace JalvoVo
 
 		private void exitToolStripMenuItem_Click(object sender, System.EventArgs e)
 		{
+			Close();
         }
 
 		private void unselectToolStripMenuItem_Click(object sender, System.EventArgs e)
@@ -1672,7 +1673,7 @@ namespace JalvoVo
             {
                 decimal L = H.Value;
                 decimal WI = this.WI.Value;
-				step.CompilaStrutturaCirc((double)WI, (double)L);
+				step.CompilaStrutturaCirc((double)WI / 2, (double)L);
             }
 			step.ScriviStep(saveFileDialog1.FileName);
             Module1.wu(saveFileDialog1.FileName);
