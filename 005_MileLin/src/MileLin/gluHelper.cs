@@ -116,17 +116,9 @@ namespace MileLin
             double[][] V = new double[3][];
             V[2] = Axis;
             MELNOTORMath.AxisFromZ(V);
-            // Column-major frame: Axis becomes the local Z, Point the origin.
-            double[] m = MELNOTORMath.IdentiMat();
-            for (int j = 0; j < 3; j++)
-            {
-                m[j] = V[0][j];
-                m[j + 4] = V[1][j];
-                m[j + 8] = V[2][j];
-                m[j + 12] = Point[j];
-            }
             GL.PushMatrix();
-            GL.MultMatrix(m);
+            // Axis becomes the local Z, Point the origin.
+            GL.MultMatrix(MELNOTORMath.MatrixFromPointAndDir(Point, V[2], V[0]));
             GL.Disable(EnableCap.Lighting);
             GL.Color4(col[0], col[1], col[2], col[3]);
             gluHelper.DrawLine(new double[3], new double[] { 0, 0, len });
