@@ -380,6 +380,12 @@ namespace NX2Bly3dLib2
                 }
                 catch (Exception) { }
 
+            if (Temp == null)
+            {
+                Macro.g_f_f("Unable to create temporary part " + STemp);
+                return;
+            }
+
 
             // Created after the temporary part, so it belongs to whichever part is displayed at
             // that point.
@@ -1118,7 +1124,8 @@ namespace NX2Bly3dLib2
 
             Assy = ReadParte(P, SS[0]);
 
-            LeggiOverride(Assy, P);
+            if (Assy != null)
+                LeggiOverride(Assy, P);
             
             PartCloseResponses cmreps = null;
 
@@ -1168,11 +1175,11 @@ namespace NX2Bly3dLib2
                     bool ok = false;
 
                     C = c1;
-                    // A component is left as it is when it, or any of its ancestors, is suppressed
-                    // or uses the "Empty" reference set.
+                    // A component is left as it is when it, or any of its ancestors, is suppressed,
+                    // or when any of its ancestors uses the "Empty" reference set.
                     for (; C != null; C = C.Parent)
                     {
-                        if (C.IsSuppressed || C.ReferenceSet == "Empty")
+                        if (C.IsSuppressed || (C != c1 && C.ReferenceSet == "Empty"))
                         {
                             ok = true;
                             break;
@@ -1644,7 +1651,7 @@ namespace NX2Bly3dLib2
             // Commas are replaced only in the output name. For example, "ABC,A" gives "ABC_A.bly",
             // and So itself is passed on unchanged.
             String S = So.Replace(",", "_");
-            if (nx2BlySett.OutputDir == null)
+            if (nx2BlySett.OutputDir == null || nx2BlySett.OutputDir == "Part Directory")
                 OutputFile = Path.ChangeExtension(S, ".bly");
             else
                 OutputFile = Path.Combine(nx2BlySett.OutputDir, Path.ChangeExtension(Path.GetFileName(S), ".bly"));
@@ -1789,7 +1796,7 @@ namespace NX2Bly3dLib2
                 return;
             AssemblyBly Assy = new AssemblyBly(OutputFile);
             ConvertiVisibleModels(ref Assy);
-            if (Assy == null)
+            if (Assy == null || Assy.PLL == null || Assy.PLL.Count == 0)
                 return;
             LeggiOverride(Assy, nxs.Parts.Display);
             Macro.g_f_f(OutputFile);
