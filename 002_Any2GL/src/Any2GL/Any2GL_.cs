@@ -215,7 +215,7 @@ namespace Any2GL
 
                 // If the first line of this file names an existing file, it replaces the
                 // executable path. Any read error keeps the path chosen above.
-                string fileConfigInfo = @"c:\temp\NX2GL.txt";
+                string fileConfigInfo = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "NX2GL.txt");
                 if (File.Exists(fileConfigInfo))
                 {
                     string[] allLines = File.ReadAllLines(fileConfigInfo);
