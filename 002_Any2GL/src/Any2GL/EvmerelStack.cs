@@ -20,10 +20,13 @@ namespace Any2GL
             B1B2[0] = B2.compoMat[12] - B1.compoMat[12];
             B1B2[1] = B2.compoMat[13] - B1.compoMat[13];
             B1B2[2] = B2.compoMat[14] - B1.compoMat[14];
-            if (B1.compoMat[8] * B1B2[0] +
+            double proiezione = B1.compoMat[8] * B1B2[0] +
                     B1.compoMat[9] * B1B2[1] +
-                    B1.compoMat[10] * B1B2[2] < 0)
+                    B1.compoMat[10] * B1B2[2];
+            if (proiezione < 0)
                 return 1;
+            if (proiezione == 0)
+                return 0;
             return -1;
 
         }
