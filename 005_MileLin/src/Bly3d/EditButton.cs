@@ -48,8 +48,8 @@ namespace Bly3d
         public void WireControl(Control ctl)
         {
             ctl.MouseDown += this.SelectControl;
-            // Sets dragging before any press, so the first mouse move can drag.
-            dragging = true;
+            // Clears dragging until a press starts one.
+            dragging = false;
         }
 
         private void SelectControl(object sender, MouseEventArgs e)
