@@ -142,8 +142,9 @@ namespace DrataTec
 			List<string> campi = GM.CampiFunzione(S);
 
 			this.ID = campi[0];
-			// Takes the third field, not the second, as the name; the second field is not kept.
-			this.Name = campi[2];
+			// Takes the second field as the name, or the third when the second is empty (as this
+			// project's own writer puts it); the description is not kept otherwise.
+			this.Name = campi[1].Length > 0 ? campi[1] : campi[2];
 			int N = GM.NumeroRiga(campi[3]);
 			if (StepL[N] is string)
 			{
@@ -485,8 +486,8 @@ namespace DrataTec
 
 			int N;
 			List<string> campi2;
-			int lun = 0;
-			// The plain entity has a leading name field that shifts every index by one;
+			int lun = 1;
+			// Each record read here has a leading name field that shifts every index by one;
 			// multiplicities and knots are read from fields 6 and 7 only in this case.
 			if (S.Contains("B_SPLINE_CURVE_WITH_KNOTS"))
 			{
@@ -1080,7 +1081,7 @@ namespace DrataTec
 			else
 				this.SURFACE = (SURFACE)StepL[N];
 
-			this.versoAF = campi[3].Trim() != ".F.";
+			this.versoAF = true;
 		}
 	}
 }
