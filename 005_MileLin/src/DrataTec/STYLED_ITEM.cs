@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using MileLin;
 
 namespace DrataTec
@@ -20,11 +21,11 @@ namespace DrataTec
 
             if (S.Contains("COLOUR_RGB"))
             {
-                // If conversion fails, white is used. Convert.ToSingle follows the current
-                // culture, so a decimal point may fail to parse under some locales.
+                // If conversion fails, white is used. Components are parsed with the invariant
+                // culture, so a decimal point is expected.
                 try
                 {
-                    rgb = new float[] { Convert.ToSingle(Campi[1]), Convert.ToSingle(Campi[2]), Convert.ToSingle(Campi[3]) };
+                    rgb = new float[] { Convert.ToSingle(Campi[1], CultureInfo.InvariantCulture), Convert.ToSingle(Campi[2], CultureInfo.InvariantCulture), Convert.ToSingle(Campi[3], CultureInfo.InvariantCulture) };
                 }
                 catch (Exception)
                 {
@@ -200,9 +201,11 @@ namespace DrataTec
                 }
                 else
                 {
-                    // A cached entry is always cast to the fill area type, so a cached parameter
-                    // line style here would throw.
-                    SURFACE_STYLE_FILL_AREA = (SURFACE_STYLE_FILL_AREA)StepL[nr];
+                    // A cached entry is assigned according to its type.
+                    if (StepL[nr] is SURFACE_STYLE_PARAMETER_LINE)
+                        SURFACE_STYLE_PARAMETER_LINE_ = (SURFACE_STYLE_PARAMETER_LINE)StepL[nr];
+                    else
+                        SURFACE_STYLE_FILL_AREA = (SURFACE_STYLE_FILL_AREA)StepL[nr];
                 }
             }
             
