@@ -163,17 +163,17 @@ namespace DrataTec
             List<string> rList, sList1, sList2;
             if (S.StartsWith("RATIONAL_B_SPLINE_SURFACE"))
             {
-                // In the rational form, the list of weight rows replaces sList, and the following
-                // indices are read from that reduced list.
-                sList = GM.CampiFunzione(sList[0]);
-                rationalVals = new double[sList.Count][];
-                for (int i = 0; i < sList.Count; i++)
+                // In the rational form, the weight rows are read from the first field into their
+                // own list, and the following indices are read from sList.
+                List<string> wList = GM.CampiFunzione(sList[0]);
+                rationalVals = new double[wList.Count][];
+                for (int i = 0; i < wList.Count; i++)
                 {
                     // Anything after the first ')' is cut off so that only the weight list itself
                     // is parsed.
-                    if (sList[i].Contains(")"))
-                        sList[i] = sList[i].Substring(0, sList[i].IndexOf(")") + 1);
-                    rList = GM.CampiFunzione(sList[i]);
+                    if (wList[i].Contains(")"))
+                        wList[i] = wList[i].Substring(0, wList[i].IndexOf(")") + 1);
+                    rList = GM.CampiFunzione(wList[i]);
                     rationalVals[i] = GM.DoubleArray(rList);
                 }
             }
