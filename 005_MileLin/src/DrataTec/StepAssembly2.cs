@@ -117,10 +117,9 @@ namespace DrataTec {
                     SB.Append(BK);
             }
             
-            // Only indices below the first-pass size are parsed, so entities stored after a resize
-            // stay as raw strings unless something else references them. Constructors may already
+            // Every index in the table is parsed, including entries stored after a resize. Constructors may already
             // have replaced referenced entries with objects, which is why only strings are parsed.
-            for (nr = 0; nr < massimonumero; nr++) {
+            for (nr = 0; nr < StepL.Length; nr++) {
                 if (StepL[nr] != null && StepL[nr] is string) {
                     StepL[nr] = LeggiRiga( ((string)StepL[nr]), nr);
                 }
@@ -415,7 +414,11 @@ namespace DrataTec {
                         AF = new ADVANCED_FACE(SA, StepL, BK);
                     else if (BK.Contains("CURVE_BOUNDED_SURFACE"))
                         AF = new CURVE_BOUNDED_SURFACE(SA, StepL, BK);
-                    if (AF != null) AFL.Add(AF);
+                    if (AF != null) {
+                        AFL.Add(AF);
+                        StepL[id] = AF;
+                        SA.ADVANCED_FACEL.Add(AF);
+                    }
                 } else if(StepL[id] is ADVANCED_FACE) {
                     AFL.Add((ADVANCED_FACE)StepL[id]);
                 }
@@ -491,6 +494,7 @@ namespace DrataTec {
             } else {
                 CLOSED_SHELL = (CLOSED_SHELL)StepL[id];
             }
+            SA.STEP_MODELL.Remove(CLOSED_SHELL);
             ADVANCED_FACEs = CLOSED_SHELL.ADVANCED_FACEs;
         }
     }
