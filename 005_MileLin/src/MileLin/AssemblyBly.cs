@@ -45,6 +45,7 @@ namespace MileLin
         private int IMG;
         private int[] vercompo = new int[] { 1, 1 };
         internal bool edgefiniti = true;
+        private bool saveFailed;
 
         public AssemblyBly(string nomeParteBly_)
         {
@@ -560,9 +561,9 @@ namespace MileLin
             }
             if (TA == TipoAnimazione.ZoomWeelIn || TA == TipoAnimazione.ZoomWeelOut || TA == TipoAnimazione.FitAll || TA == TipoAnimazione.CameraMove)
             {
-                for (int az = R.Assy.CurrentAnimation.azioni.Count - 1; az >= 0; az--)
+                for (int az = CurrentAnimation.azioni.Count - 1; az >= 0; az--)
                 {
-                    Azione a = R.Assy.CurrentAnimation.azioni[az];
+                    Azione a = CurrentAnimation.azioni[az];
                     CameraMove cm;
                     if (a is CameraMove)
                         cm = (CameraMove)a;
@@ -641,9 +642,9 @@ namespace MileLin
         {
             ushort l = BitConverter.ToUInt16(buffer, indexer);
             indexer += 2;
-            string Link = "";
+            this.Link = "";
             for (int i = 0; i < l; i++)
-                Link += (char)buffer[i];
+                this.Link += (char)buffer[indexer++];
         }
 
         private void LeggiModelli_V2(byte[] buffer, ref int indexer)
@@ -834,9 +835,16 @@ namespace MileLin
                 w.Write(CPB.Curve.Count);
                 foreach (EdgeBly E in CPB.Curve)
                 {
-                    w.Write((ushort)E.attributes.Length);
-                    foreach (string s in E.attributes)
-                        ParserBly.ScriviStringa(w, s);
+                    if (E.attributes == null)
+                    {
+                        w.Write((ushort)0);
+                    }
+                    else
+                    {
+                        w.Write((ushort)E.attributes.Length);
+                        foreach (string s in E.attributes)
+                            ParserBly.ScriviStringa(w, s);
+                    }
                     E.WriteData(w);
                 }
             }
@@ -870,6 +878,8 @@ namespace MileLin
                 catch (Exception e)
                 {
                     Macro.g_f_f((String)(e.Message + "\r\n" + e.StackTrace));
+                    w.Close();
+                    throw;
                 }
             }
 
@@ -1939,8 +1949,9 @@ namespace MileLin
             string nomefile2 = "";
             for (int i = 0; i < l; i++)
             {
-                nomefile2 = nomefile2 + (char)(buffer[i]);
+                nomefile2 = nomefile2 + (char)(buffer[indexer++]);
             }
+            this.Link = nomefile2;
         }
 
         private int LeggiModelli(byte[] buffer, ref int indexer, int num_mod, int[] offsets)
@@ -2214,6 +2225,8 @@ namespace MileLin
                 this.GenBly(frmSalva.FileName);
                 t.Stop();
                 Macro.g_f_f("Save Time=" + t.ElapsedMilliseconds);
+                if (this.saveFailed)
+                    return false;
                 this.saved = true;
                 AssyPath = frmSalva.FileName;
             }
@@ -2274,6 +2287,7 @@ namespace MileLin
 
         public void GenBly(String path, List<List<ParteBly>> LPP)
         {
+            this.saveFailed = false;
             try
             {
                 if (PLL.Count > 0 && PLL[0].Count > 0)
@@ -2316,7 +2330,7 @@ namespace MileLin
                     catch (Exception e)
                     {
                         Macro.g_f_f(e.Message + "\r\n" + e.StackTrace);
-                        MessageBox.Show("Error Saving Bly File\r\nPlease send MELNOTORLog.txt to MELNOTOR (info@company.example)", "Error");
+                        throw;
                     }
                     j = (int)w.BaseStream.Position - j;
                     w.Seek(pos + 2 + 4 * i, SeekOrigin.Begin);
@@ -2351,6 +2365,7 @@ namespace MileLin
             }
             catch (Exception e)
             {
+                this.saveFailed = true;
                 Macro.g_f_f(e.Message + "\r\n" + e.StackTrace);
                 MessageBox.Show("Error Saving Bly File\r\nPlease send MELNOTORLog.txt to MELNOTOR (info@company.example)", "Error");
             }
