@@ -21,6 +21,7 @@ namespace MileLin
         /// </summary>
         public double[] Axis = new double[3];
         public double[] Point = new double[3];
+        private bool parseError;
 
         public AxisSelection()
         {
@@ -142,18 +143,20 @@ namespace MileLin
             catch (System.Exception)
             {
                 MessageBox.Show("Fix numerical values " + T, "Error");
+                parseError = true;
             }
             return 0;
         }
         /// <summary>
-        /// Never returns false, so the callers' checks always pass.
+        /// Returns false when any text box holds unparsable text.
         /// </summary>
         public bool GetXYZ()
         {
+            parseError = false;
             Axis[0] = ToDouble(XC.Text);
             Axis[1] = ToDouble(YC.Text);
             Axis[2] = ToDouble(ZC.Text);
-            return true;
+            return !parseError;
         }
         /// <summary>
         /// Sets Axis from the last picked object, transformed by its matrix: an analytic surface
