@@ -400,7 +400,7 @@ namespace MileLin {
                             LeapShowingAttrs = false;
                         } else if(!LeapShowingAttrs && ST.ElapsedMilliseconds > 2700) {
                             LeapShowingAttrs = true;
-                            if(((ComponenteBlyR)R.LastSelectedObject).C.attributes != null) {
+                            if(((ComponenteBlyR)PSO).C.attributes != null) {
                                 TT1.Show(string.Join("\r\n", ((ComponenteBlyR)R.PreSelectedObject).C.attributes), R.RenderPanel);
                             }
 
@@ -707,6 +707,9 @@ namespace MileLin {
                             selectedColor.Materiale.ambient[i] = array[i];
                         }
                     }
+                    selectedColor.r__ = array2[0];
+                    selectedColor.g__ = array2[1];
+                    selectedColor.b__ = array2[2];
                 }
                 R.Render();
                 R.Assy.saved = false;
@@ -800,9 +803,10 @@ namespace MileLin {
                 // Rotation scale is 1/(2·mmmm), e.g. 0.5 for mmmm 1.
                 double num = 1.0 / (R.mmmm * 2.0);
                 if(e.RotationVector.X == 0 && e.RotationVector.Y == 0 && e.RotationVector.Z != 0) {
-                    R.xx = num * R.proj[3];
-                    R.yy = num * R.proj[7];
-                    R.zz = (double)(int)e.RotationVector.Y * num * R.proj[11];
+                    // A twist alone turns the view about the model's Z axis as seen from the eye.
+                    R.xx = -(double)(int)e.RotationVector.Z * num * R.proj[8];
+                    R.yy = (double)(int)e.RotationVector.Z * num * R.proj[9];
+                    R.zz = (double)(int)e.RotationVector.Z * num * R.proj[10];
                 } else {
                     R.xx = (double)(int)e.RotationVector.X * num;
                     R.yy = (double)(int)e.RotationVector.Z * num;
