@@ -125,7 +125,8 @@ namespace MileLin
 			pl.AddPoint(MinMaxT[0],point);
 			// Stopping half a step short of the end keeps the last sampled point from landing
 			// almost on top of the end point.
-			for(double ang=MinMaxT[0]+StepSZ;ang<MinMaxT[1]-StepSZ/2d;ang+=StepSZ)
+			double endT=MinMaxT[1]<MinMaxT[0] ? MinMaxT[1]+2*Math.PI : MinMaxT[1];
+			for(double ang=MinMaxT[0]+StepSZ;ang<endT-StepSZ/2d;ang+=StepSZ)
 			{
 				evaluateCurvePoint(ang,point,tangent);
 				pl.AddPoint(ang,point);
@@ -135,7 +136,7 @@ namespace MileLin
 				pl.AddPoint(MinMaxT[1],point);
 			}else{
 				pl.num_p=1;
-				double ang2=(MinMaxT[0]+MinMaxT[1])/2d;
+				double ang2=(MinMaxT[0]+endT)/2d;
 				evaluateCurvePoint(ang2,point,tangent);
 				pl.AddPoint(ang2,point);
 				evaluateCurvePoint(MinMaxT[1],point,tangent);
