@@ -587,7 +587,7 @@ namespace MileLin
 				for (m = 0; m < vc; m++)
 				{
 					for (n = 0; n < 2; n++)
-						kk[m, n] = findK(EdVirtual[n], Vertex[m * 2 + n]);
+						kk[m, n] = EdVirtual[n].Count == 0 ? 0 : findK(EdVirtual[n], Vertex[m * 2 + n]);
 				}
 				while (FlipIntersections1(kk, EdVirtual, 1000, nv))
 					c++;
