@@ -291,8 +291,11 @@ namespace MileLin
                 Axis.MRDef.Selected = false;
             if (Axis.FRDef != null)
                 Axis.FRDef.Selected = false;
+            if (Axis.ERDef != null)
+                Axis.ERDef.Selected = false;
             Axis.FRDef = null;
             Axis.MRDef = null;
+            Axis.ERDef = null;
             #endregion
 
             #region Se Ho selezionato un body/face/curva imposta il flag
