@@ -170,6 +170,7 @@ namespace MileLin
                     else continue;
                     bool glatto;
                     glatto = false;
+                    int origLoops = F.Loops.Count;
                     double[] p = new double[3];
                     for (kf = 0; kf < AF.Length; kf++)
                     {
@@ -204,8 +205,9 @@ namespace MileLin
                     {
                         Den = 0;
                         // This resets only the loops that existed before this pass, taken as
-                        // Loops.Count minus the hit count. The loops just added are left alone.
-                        for (; Den < F.Loops.Count - AF.Length; Den++)
+                        // the loop count recorded before the hits were processed. The loops just
+                        // added are left alone.
+                        for (; Den < origLoops; Den++)
                         {
                             LoopBly l = F.Loops[(int)(Den)];
                             l.versoB = l.versoBOrig;
