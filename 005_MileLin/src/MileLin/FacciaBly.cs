@@ -306,6 +306,8 @@ namespace MileLin
             if (surfData == null || toEvaluate == false) return;
             toEvaluate = false;
             surfData.InitEvaluator();
+            if (verticiuv == null)
+                verticiuv = new float[num_vertex * 2];
 
             int distr = Environment.ProcessorCount;
             ManualResetEvent[] evento = new ManualResetEvent[Environment.ProcessorCount];
@@ -1099,7 +1101,7 @@ namespace MileLin
                 }
                 else if (jj == 17)
                 {
-                    surfData = new ConeSurface(BitConverter.ToSingle(buffer, indexer += 4), ParserBly.ReadFloatArray(buffer, ref indexer, 3)
+                    surfData = new ConeSurface(BitConverter.ToSingle(buffer, (indexer += 4) - 4), ParserBly.ReadFloatArray(buffer, ref indexer, 3)
                        , ParserBly.ReadFloatArray(buffer, ref indexer, 3), buffer[indexer++] == 1);
 
                 }
