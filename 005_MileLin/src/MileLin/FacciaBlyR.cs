@@ -80,6 +80,11 @@ namespace MileLin
         internal int TextureBuffer;
 
         /// <summary>
+        /// UV array last uploaded into TextureBuffer.
+        /// </summary>
+        private float[] TextureBufferArray;
+
+        /// <summary>
         /// middpint path->logic
         /// </summary>
         public double[] midPoint
@@ -545,7 +550,7 @@ namespace MileLin
             if (m_ListOpenGL == 0)
                 return;
 
-            GL.NewList(m_ListOpenGL, ListMode.Compile);
+            GL.NewList(m_ListOpenGL, ListMode.CompileAndExecute);
             RenderFacciaBly2(bindBuffer);
             GL.EndList();
         }
@@ -569,10 +574,16 @@ namespace MileLin
                 int dataSizeBytes = 4 * F.num_vertex * 2;
 
                 GL.BufferData(BufferTarget.ArrayBuffer, (IntPtr)dataSizeBytes, arrayf, BufferUsageHint.StaticDraw);
+                TextureBufferArray = arrayf;
             }
             else
             {
                 GL.BindBuffer(BufferTarget.ArrayBuffer, TextureBuffer);
+                if (TextureBufferArray != arrayf)
+                {
+                    GL.BufferData(BufferTarget.ArrayBuffer, (IntPtr)(4 * F.num_vertex * 2), arrayf, BufferUsageHint.StaticDraw);
+                    TextureBufferArray = arrayf;
+                }
             }
 
             // The negative offset cancels the face's vertex start. For example, with
