@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace MileLin
 {
@@ -138,16 +139,15 @@ namespace MileLin
 
 		public static double Double(string campo)
 		{
-			// Convert uses the current culture, so a comma decimal separator can change how "1.5"
-			// parses.
-			return Convert.ToDouble(campo);
+			// Convert uses the invariant culture, so "1.5" parses the same under any system culture.
+			return Convert.ToDouble(campo, CultureInfo.InvariantCulture);
 		}
 		
 		public static double[] DoubleArray(List<string> campi)
 		{
 			double[] ret = new double[campi.Count];
 			for (int i = 0; i < campi.Count; i++)
-				ret[i] = Convert.ToDouble(campi[i]);
+				ret[i] = Convert.ToDouble(campi[i], CultureInfo.InvariantCulture);
 			return ret;
 		}
 		
@@ -156,7 +156,7 @@ namespace MileLin
 			// Always at least three entries; missing ones stay zero.
 			double[] ret = new double[Math.Max(campi.Count,3)];
 			for (int i = 0; i < campi.Count; i++)
-				ret[i] = Convert.ToDouble(campi[i]);
+				ret[i] = Convert.ToDouble(campi[i], CultureInfo.InvariantCulture);
 			return ret;
 		}
 		
