@@ -523,7 +523,7 @@ namespace MileLin
                 TotMat = MELNOTORMath.MultMat(deltaMat2, TotMat);
 
                 MELNOTORMath.invertMatrix(HandlesMat, HandlesMat_inv);
-                deltaMat = MELNOTORMath.MultMat(HandlesMat_inv, TotMat);
+                deltaMat = MELNOTORMath.MultMat(TotMat, HandlesMat_inv);
             }
 
             MELNOTORMath.invertMatrix(TotMat, TotMatInv);
