@@ -340,8 +340,9 @@ namespace MileLin {
                                                             for (int n = 0; n < 3; n++)
                                                                 C[n] = i1[n] + i2[n] + i3[n];
                                                         } else {
-                                                            MELNOTORMath.Vec3Sub(E[1], E[2], D);
-                                                            MELNOTORMath.Vec3Cross(D, B, C);
+                                                            Vec3Sub(a2, a1, D);
+                                                            Vec3Sub(a3, a1, E[2]);
+                                                            MELNOTORMath.Vec3Cross(D, E[2], C);
                                                         }
 
                                                         if (nle_ == C3.Length)
@@ -450,24 +451,24 @@ namespace MileLin {
                                                 // whose major radius is R/|cos| of the angle between
                                                 // the normal and the axis, or a circle of radius R
                                                 // when they are parallel.
-                                                if (Utility.IsPerpendicular(Z, CS.Axis[2])) {
+                                                if (Utility.IsPerpendicular(p04, CS.Axis[2])) {
                                                     EB.CBly = new LineCurve(EB.pl.start, EB.pl.end);
                                                 } else {
-                                                    bool IP = MELNOTORMath.IsParallel(Z, CS.Axis[2]);
+                                                    bool IP = MELNOTORMath.IsParallel(p04, CS.Axis[2]);
                                                     if (!IP) {
-                                                        MELNOTORMath.Vec3Cross(Z, CS.Axis[2], Or_2);
+                                                        MELNOTORMath.Vec3Cross(p04, CS.Axis[2], Or_2);
                                                         MELNOTORMath.Vec3Cross(CS.Axis[2], Or_2, p0_loopmove);
                                                         MELNOTORMath.Vec3Unitize(p0_loopmove);
                                                         MELNOTORMath.Vec3Unitize(Or_2);
                                                     }
-                                                    EB.CBly = new ConicCurve(v, p0_loopmove, Or_2, (IP ? CS.R : CS.R / Math.Abs(MELNOTORMath.Vec3Dot(Z, CS.Axis[2]))), CS.R);
+                                                    EB.CBly = new ConicCurve(v, p0_loopmove, Or_2, (IP ? CS.R : CS.R / Math.Abs(MELNOTORMath.Vec3Dot(p04, CS.Axis[2]))), CS.R);
                                                     EB.MinMaxT[1] = 2 * Math.PI;
 
                                                     // In the parallel case Or_2 and p0_loopmove are
                                                     // never set, so the circle's axes are rebuilt from
                                                     // the plane normal.
                                                     if (IP) {
-                                                        ((ConicCurve)EB.CBly).Axis[2] = (double[])Z.Clone();
+                                                        ((ConicCurve)EB.CBly).Axis[2] = (double[])p04.Clone();
                                                         MELNOTORMath.AxisFromZ(((ConicCurve)EB.CBly).Axis);
                                                     }
                                                 }
@@ -506,7 +507,7 @@ namespace MileLin {
                                 Array.Resize(ref EA, EA.Length + nle_e);
                                 Array.Copy(EL, 0, EA, EA.Length - nle_e, nle_e);
                                 for (int k_ = 0; k_ < nle_e; k_++)
-                                    EL[k_].Transform(FtoT.MR.CR.Mat);
+                                    EL[k_].Transform(MR.CR.Mat);
                             } else {
                                 FtoT.F.CreaLoops(nle_e, EL);
 
@@ -647,6 +648,8 @@ namespace MileLin {
                 A.SetDisplayPart(p);
             }
 
+            if (A.RootCompo == null)
+                A.SetDisplayPart(A.PLL[0][0]);
             SaveSection(A.RootCompo, color);
 
             // An assembly with no root component shows its first part; otherwise the root's curve
