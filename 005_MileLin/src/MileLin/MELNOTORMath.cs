@@ -1068,6 +1068,11 @@ namespace MileLin
 							return result;
 						}
 					}
+					if (res != null)
+					{
+						res[0] = num2;
+						res[1] = num3;
+					}
 					array = null;
 					result = true;
 				}
@@ -2172,6 +2177,11 @@ namespace MileLin
 							result = false;
 							return result;
 						}
+					}
+					if (res != null)
+					{
+						res[0] = num2;
+						res[1] = num3;
 					}
 					array = null;
 					result = true;
