@@ -90,6 +90,7 @@ namespace MileLin {
          }
          else{
             // A is zero here, so the denominator is 1 and v equals y.
+            u = pointUVW[0] / B;
             v = pointUVW[1] / ( 1 + u * scala[1] );
          }
       }
