@@ -138,8 +138,9 @@ namespace MileLin
             }
             else
             {
-                // When the quadratic term is negligible, u stays at u' and v is still divided by
-                // the same factor.
+                // When the quadratic term is negligible, u is u' divided by (1+v'·scala[0]) and v is
+                // still divided by the same factor.
+                u = tempPoint[0] / (1 + tempPoint[1] * scala[0]);
                 v = tempPoint[1] / (1 + u * scala[1]);
                 return;
             }
@@ -174,11 +175,11 @@ namespace MileLin
         public void InitData()
         {
 
-            // T1 is built from corners 0, 1 and 2. T2 is built from corners 2, 3 and 1, opposite
+            // T1 is built from corners 0, 1 and 3. T2 is built from corners 2, 3 and 1, opposite
             // T1, and the result of T2 is mirrored with 1-u and 1-v in evaluateUV.
             T1.p1 = ppp[0];
             T1.p2 = ppp[1];
-            T1.p4 = ppp[2];
+            T1.p4 = ppp[3];
 
             T2.p1 = ppp[2];
             T2.p2 = ppp[3];
