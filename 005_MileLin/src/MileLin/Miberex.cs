@@ -88,7 +88,7 @@ namespace MileLin
                     str2 = P.stringhe[j].Substring(8).Split('|');
                     ret = new double[16];
                     for (int k = 0; k < 16; k++)
-                        ret[k] = System.Convert.ToDouble(str2[k]);
+                        ret[k] = System.Convert.ToDouble(str2[k], System.Globalization.CultureInfo.InvariantCulture);
                     ret = MELNOTORMath.MultMat(ret, CR.Mat);
                     return ret;
                 }
