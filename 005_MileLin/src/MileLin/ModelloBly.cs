@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows.Forms;
 
 namespace MileLin
@@ -46,7 +47,7 @@ namespace MileLin
 					{
 						if (s.StartsWith("$DENSITY="))
 						{
-							Density_ = Convert.ToDouble(s.Replace("$DENSITY=", "").Replace(",", ".").Trim());
+							Density_ = Convert.ToDouble(s.Replace("$DENSITY=", "").Replace(",", ".").Trim(), CultureInfo.InvariantCulture);
 						}
 					}
 				}
@@ -245,9 +246,18 @@ namespace MileLin
 			// Each shared curve appears once in MEL, so every curve and its polyline is scaled
 			// exactly once.
 			if (MEL != null) foreach (EdgeBly E in MEL) { E.CBly.Scale(scale); if (E.pl != null) E.pl.Scale(scale); }
-			// CalcolaBox only widens modelBox. A shrink factor leaves the old larger extents in
-			// place unless the box is reset first.
-			CalcolaBox();
+			Volume_ = 0;
+			Baricentro_ = null;
+			// CalcolaBox only widens the face boxes and modelBox. A shrink factor leaves the old
+			// larger extents in place unless the boxes are reset first.
+			foreach (ColoreBly C in Colors)
+				foreach (FacciaBly F in C.Faces)
+				{
+					F.faceBox[0] = F.faceBox[1] = F.faceBox[2] = double.MaxValue;
+					F.faceBox[3] = F.faceBox[4] = F.faceBox[5] = double.MinValue;
+				}
+			modelBox = new Double[] { double.MaxValue, double.MaxValue, double.MaxValue, double.MinValue, double.MinValue, double.MinValue };
+			CalcolaBoxes();
 		}
         //------------------------
         public void Transform(Double[] Mat)
@@ -255,6 +265,8 @@ namespace MileLin
 			foreach (ColoreBly C in Colors) C.Transform(Mat);
 			CreaEdgeList();
 			if (MEL != null) foreach (EdgeBly E in MEL) E.Transform(Mat);
+			Volume_ = 0;
+			Baricentro_ = null;
 		}
 		//------------------------
 		public void EvauateVertex()
