@@ -156,6 +156,7 @@ namespace MileLin
 
         private bool InitNX2()
         {
+            this.NXnotFound = null;
             Assembly assembly = this.LoadA("nxopen.dll");
             if (assembly != null)
             {
@@ -272,7 +273,7 @@ internal class OBJBly
         TextReader tr = new StreamReader(fileName);
       
         char[] splitIdentifier = { ' ' };
-        // The format is never passed to float.Parse, so the values are read with the current
+        // The format is passed to float.Parse, so the values are read with the invariant
         // culture.
         IFormatProvider format = CultureInfo.InvariantCulture.NumberFormat;
      
@@ -321,7 +322,7 @@ internal class OBJBly
 
                 if (param[0] == "Tf" || param[0] == "d")
                 {
-                    materialeBlyObj.transparency = float.Parse(param[1]);
+                    materialeBlyObj.transparency = float.Parse(param[1], format);
                     // The transparency value becomes the alpha of all four colours; a colour set
                     // later also takes the current value.
                     materialeBlyObj.diffuse[3] = materialeBlyObj.transparency;
@@ -336,13 +337,13 @@ internal class OBJBly
                     // Kd sets both diffuse and ambient; a later Ka overrides only the ambient.
                     materialeBlyObj.diffuse = new[]
                     {
-                            float.Parse(param[1]), float.Parse(param[2]), float.Parse(param[3]),
+                            float.Parse(param[1], format), float.Parse(param[2], format), float.Parse(param[3], format),
                             materialeBlyObj.transparency
                         };
 
                     materialeBlyObj.ambient = new[]
                     {
-                            float.Parse(param[1]), float.Parse(param[2]), float.Parse(param[3]),
+                            float.Parse(param[1], format), float.Parse(param[2], format), float.Parse(param[3], format),
                             materialeBlyObj.transparency
                         };
                     continue;
@@ -351,7 +352,7 @@ internal class OBJBly
                 if (param[0] == "Ka")
                 {
                     materialeBlyObj.ambient =
-                        new[] {float.Parse(param[1]), float.Parse(param[2]), float.Parse(param[3]),
+                        new[] {float.Parse(param[1], format), float.Parse(param[2], format), float.Parse(param[3], format),
                                 materialeBlyObj.transparency};
                     continue;
                 }
@@ -359,14 +360,14 @@ internal class OBJBly
                 if (param[0] == "Ks")
                 {
                     materialeBlyObj.specular =
-                        new[] {float.Parse(param[1]), float.Parse(param[2]), float.Parse(param[3]),
+                        new[] {float.Parse(param[1], format), float.Parse(param[2], format), float.Parse(param[3], format),
                                 materialeBlyObj.transparency};
                     continue;
                 }
 
                 if (param[0] == "Ns")
                 {
-                    materialeBlyObj.shiness = float.Parse(param[1]);
+                    materialeBlyObj.shiness = float.Parse(param[1], format);
                     continue;
                 }
 
