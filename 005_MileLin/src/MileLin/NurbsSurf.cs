@@ -814,9 +814,9 @@ namespace MileLin
                 MELNOTORMath.Vec3Scale(qu, 1e+10, puScaled);
                 MELNOTORMath.Vec3Cross(puScaled, pwScaled, n);
                 // On a marked singular edge, or when the normal is zero, the normal is taken
-                // slightly inside the domain instead. Singularity[0] is tested against both u and
-                // v.
-                if (ExistSingularity && (Singularity[0].Contains(u) || Singularity[0].Contains(v)) || (n[0] == 0 && n[1] == 0 && n[2] == 0))
+                // slightly inside the domain instead. Singularity[0] is tested against u and
+                // Singularity[1] against v.
+                if (ExistSingularity && (Singularity[0].Contains(u) || Singularity[1].Contains(v)) || (n[0] == 0 && n[1] == 0 && n[2] == 0))
                 {
                     double SignU, SignV;
                     // Steps in the positive direction unless already at or past the last knot.
@@ -829,6 +829,8 @@ namespace MileLin
                     else
                         SignV = -1;
                     reevaluateQUW(u + SignU * 0.00001, v + SignV * 0.000001, n);
+                    // reevaluateQUW already flips hole normals; undo it so the flip below applies once.
+                    if (foro) MELNOTORMath.Negate(n, n);
                 }
                 MELNOTORMath.Vec3Unitize(n);
                 if (foro)
