@@ -164,8 +164,7 @@ namespace MileLin
 
         public bool GetXYZ()
         {
-            GetXYZ(XC, YC, ZC, Axis);
-            return true;
+            return GetXYZ(XC, YC, ZC, Axis);
         }
         private void AfterSel()
         {
@@ -335,7 +334,7 @@ namespace MileLin
                             double[] Minv = new double[16];
                             MELNOTORMath.invertMatrix(matr, Minv);
                             points.Add(MELNOTORMath.TransformPoint(next, Minv));
-                            chk = 0;
+                            chk = points.Count - 1;
                         }
                     }
         
@@ -358,7 +357,7 @@ namespace MileLin
                 // A face gives no snap candidates, so its world point is used as it is.
                 Array.Copy(next, nextcp, 3);
             }
-            else { UseControlPoint = false; return; }
+            else { UseControlPoint = false; GL.PopMatrix(); return; }
 
             
             // Markers are drawn over the model; the chosen one is yellow and the others blue.
