@@ -28,8 +28,8 @@ namespace MileLin
 
         public void PopulateFloat()
         {
-            // Built only once; after that SetPoint, Scale and ReverseCurve keep p_f in step with
-            // p.
+            // Rebuilt only after points are added or removed; otherwise SetPoint, Scale and
+            // ReverseCurve keep p_f in step with p.
             if (p_f!=null) return;
             int N3= num_p * 3;
             p_f = new float[N3];
@@ -69,6 +69,7 @@ namespace MileLin
             t[num_p] = t_;
             Array.Copy(point, 0, p, num_p * 3, 3);
             num_p++;
+            p_f = null;
         }
         public void AddPoint(int np, Poliline pl)
         {
@@ -76,6 +77,7 @@ namespace MileLin
             t[num_p] = pl.t[np];
             Array.Copy(pl.p, np * 3, p, num_p * 3, 3);
             num_p++;
+            p_f = null;
         }
         public void Insert(int np, double t_, double[] point)
         {
@@ -91,6 +93,7 @@ namespace MileLin
             t[np] = t_;
             Array.Copy(point, 0, p, np * 3, 3);
             num_p++;
+            p_f = null;
 
         }
         public void RemovePoint(int np)
@@ -102,6 +105,7 @@ namespace MileLin
                 t[i] = t[i + 1];
             }
             num_p--;
+            p_f = null;
         }
         /// <summary>
         /// Transforms the points in place; t and p_f are left untouched.
@@ -176,7 +180,7 @@ namespace MileLin
            if (ctmp < cmin)
            {
               LC_ = lctmp;
-               nearest = i;
+               nearest = num_p - i;
                cmin = ctmp;
                if (cmin < tol)
                {
@@ -222,8 +226,8 @@ namespace MileLin
         {
             get
             {
-                // The length is cached, with zero meaning not yet computed. It is not reset when
-                // points change.
+                // The length is recomputed from the current points on every read.
+                Length_ = 0;
                 if (Length_ == 0)
                 {
                     fixed (double* pts = p)
@@ -231,14 +235,12 @@ namespace MileLin
                         double* tmp1 = pts;
                         for (int i = 1; i < num_p; i++)
                         {
-                            // The sum is taken over squared segment lengths and the root is
-                            // applied once at the end. Example: segments 3 and 4 sum to 25 and
-                            // give 5, not 7.
-                            Length_ += MELNOTORMath.Vec3DistanceNoSquare(tmp1, tmp1 + 3);
+                            // The sum is taken over segment lengths. Example: segments 3 and 4
+                            // give 7.
+                            Length_ += Math.Sqrt(MELNOTORMath.Vec3DistanceNoSquare(tmp1, tmp1 + 3));
                             tmp1 += 3;
                         }
                     }
-                    Length_ = Math.Sqrt(Length_);
                 }
                 return Length_;
             }
