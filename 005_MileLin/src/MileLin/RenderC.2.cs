@@ -146,8 +146,10 @@ namespace MileLin
                 double mass = 0;
                 // Volume is in mm^3 and density in g/cm^3. Dividing by 1,000,000 gives kg:
                 // 2,000,000 mm^3 at 7.85 g/cm^3 gives 15.7 kg.
+                // The bodies counted are those of C and of the components below it.
                 foreach (ModelloBlyR M in SelectedModelsPlus)
-                    mass += (M.M.Volume * M.M.Density) / 1000000;
+                    for (ComponenteBlyR P = M.CR; P != null; P = P.ParentComponent)
+                        if (P == C) { mass += (M.M.Volume * M.M.Density) / 1000000; break; }
                 S.AppendLine("\tMass = " + Math.Round(mass, 2) + "Kg");
             }
             if(Models != null)
@@ -234,7 +236,7 @@ namespace MileLin
                     {
                         RevolvedSurface S2 = (RevolvedSurface)F.F.surfData;
                         S.AppendLine("\tType Revolved Surface");
-                        double[] A = MELNOTORMath.TransformVector(S2.center, F.MR.CR.Mat);
+                        double[] A = MELNOTORMath.TransformPoint(S2.center, F.MR.CR.Mat);
                         S.AppendLine("\tPoint On Axis");
                         S.AppendLine("\t\tX=" + Math.Round(A[0], 3) + "\r\n\t\tY=" + Math.Round(A[1], 3) + "\r\n\t\tZ=" + Math.Round(A[2], 3));
                         S.AppendLine("\tAxis");
