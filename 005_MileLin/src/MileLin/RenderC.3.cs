@@ -37,8 +37,8 @@ namespace MileLin
                         }
                     }
 
-                    treeView1.Nodes[0].Expand();
-                    if (AlternativeTreeView != null)
+                    if (treeView1.Nodes.Count > 0) treeView1.Nodes[0].Expand();
+                    if (AlternativeTreeView != null && AlternativeTreeView.Nodes.Count > 0)
                     {
                         AlternativeTreeView.Nodes[0].Expand();
                     }
@@ -168,7 +168,7 @@ namespace MileLin
 
                 if (StartNode == e.Node) { Render(); StartNode = null; }
             }
-            catch (Exception ex) { }
+            catch (Exception ex) { StartNode = null; }
             // The flag is cleared outside the try, so an error inside the handler can't leave the
             // tree ignoring checks from then on.
             SkipAfterCheck = false;
@@ -349,9 +349,9 @@ namespace MileLin
             noPaint = true;
             foreach (Control C in CList)
             {
-                // A checked pin keeps the buttons as they are; this returns while noPaint is still
-                // true.
-                if (C.Name == "pinUnpin" && ((CheckBox)C).Checked) return;
+                // A checked pin keeps the buttons as they are; painting is allowed again before
+                // returning.
+                if (C.Name == "pinUnpin" && ((CheckBox)C).Checked) { noPaint = false; return; }
             }
 
             bool ret = false;
