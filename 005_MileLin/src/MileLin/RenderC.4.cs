@@ -279,7 +279,7 @@ namespace MileLin
                     {
                         return;
                     }
-                    previousAssy = Assy;
+                    previousAssy = ReferenceEquals(value, Assy) ? null : Assy;
                 }
                 Assy_ = null;
                 Assy_ = value;
