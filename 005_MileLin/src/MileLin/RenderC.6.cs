@@ -476,7 +476,10 @@ namespace MileLin
                             FR.Add(oa.FR);
                 if(SelectionT == SelectionType.PointSelection)
                     if (!click)
-                        PreSelectedObject.HighLight = true;
+                    {
+                        if (PreSelectedObject != null)
+                            PreSelectedObject.HighLight = true;
+                    }
                     else if (setrotationpoint)
                     {
                         SelectionT = SelectionType.ComponentSelection;
