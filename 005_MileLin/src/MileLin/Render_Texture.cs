@@ -130,6 +130,7 @@ public class TextureMapProps
 		if (TM==TextureMapType.PLANE)
 		{
 			HnPl=new HandlePlane(R,MELNOTORMath.IdentiMat(),100,100,true);
+			HnPl.ft=ft; if (R!=null) R.HnMove=HnPl;
 			HnPl.HandlesMat=ParserBly.ReadFloatArray(buffer,ref indexer,16);
 			ParserBly.ReadFloatArray(buffer,ref indexer,3,HnPl.Q.p1);
 			ParserBly.ReadFloatArray(buffer,ref indexer,3,HnPl.Q.p2);
@@ -140,6 +141,7 @@ public class TextureMapProps
 		if (TM==TextureMapType.CYLINDER)
 		{
 			HnCy=new HandleCylynder(R,MELNOTORMath.IdentiMat(),100);
+			HnCy.ft=ft; if (R!=null) R.HnMove=HnCy;
 			HnCy.HandlesMat=ParserBly.ReadFloatArray(buffer,ref indexer,16);
 			HnCy.Radius=BitConverter.ToSingle(buffer,indexer);indexer+=4;
 			HnCy.H=BitConverter.ToSingle(buffer,indexer);indexer+=4;
@@ -147,6 +149,7 @@ public class TextureMapProps
 		if (TM==TextureMapType.SPHERE)
 		{
 			HnSph=new HandleSphere(R,MELNOTORMath.IdentiMat(),100);
+			HnSph.ft=ft; if (R!=null) R.HnMove=HnSph;
 			HnSph.HandlesMat=ParserBly.ReadFloatArray(buffer,ref indexer,16);
 			HnSph.Radius=BitConverter.ToSingle(buffer,indexer);indexer+=4;
 		}
