@@ -274,6 +274,11 @@ namespace MileLin
             {
                 center[i] *= scale;
             }
+            if (axisLine != null)
+            {
+                axisLine = new LineCurve(center, Axis[2], 100);
+                axisLine.InitDataCurve();
+            }
             CBly.Scale(scale);
             return;
         }
