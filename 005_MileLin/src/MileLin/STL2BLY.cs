@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 
 namespace MileLin
@@ -70,9 +71,9 @@ namespace MileLin
               }
             T = new TriangleStl();
             // The tokens are "facet normal nx ny nz", so the normal starts at token 2.
-            T.n[0] = Convert.ToSingle(sss[2]);
-            T.n[1] = Convert.ToSingle(sss[3]);
-            T.n[2] = Convert.ToSingle(sss[4]);
+            T.n[0] = Convert.ToSingle(sss[2], CultureInfo.InvariantCulture);
+            T.n[1] = Convert.ToSingle(sss[3], CultureInfo.InvariantCulture);
+            T.n[2] = Convert.ToSingle(sss[4], CultureInfo.InvariantCulture);
             if (tac == TA.Length)
               {
               Array.Resize(ref TA, TA.Length * 2 + 1);
@@ -97,9 +98,9 @@ namespace MileLin
                 {
                 Array.Resize(ref VA, VA.Length * 2 + 1);
                 }
-              Temp[0] = Convert.ToSingle(sss[1]);
-              Temp[1] = Convert.ToSingle(sss[2]);
-              Temp[2] = Convert.ToSingle(sss[3]);
+              Temp[0] = Convert.ToSingle(sss[1], CultureInfo.InvariantCulture);
+              Temp[1] = Convert.ToSingle(sss[2], CultureInfo.InvariantCulture);
+              Temp[2] = Convert.ToSingle(sss[3], CultureInfo.InvariantCulture);
               // Vertices are merged only on exact float equality of all three coordinates, using a
               // linear search over every vertex found so far.
               int v_ind = AddVertex(Temp, VA, ref vac);
