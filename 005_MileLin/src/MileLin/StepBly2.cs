@@ -60,7 +60,7 @@ internal class StepBly2
       if (MOut != null)
         {
         SML.Remove(MOut);
-        if (MOut.ModelloBly != null)
+        if (MOut.ModelloBly != null && !MB.Contains(MOut.ModelloBly))
           MB.Add(MOut.ModelloBly);
         }
       foreach (STEP_MODEL M1 in ((BREP_WITH_VOIDS)M).STEP_MODELs)
@@ -219,7 +219,7 @@ internal class StepBly2
     for (int sh = SA.SHAPE_REPRESENTATIONL.Count-1;sh>=0;sh--)
       {
       SHAPE_REPRESENTATION SR = SA.SHAPE_REPRESENTATIONL[sh];
-      if (SR.MAPPED_ITEMs.Count==0)
+      if (SR.MAPPED_ITEMs == null || SR.MAPPED_ITEMs.Count==0)
         continue;
       for (int i = SR.MAPPED_ITEMs.Count-1;i>=0;i--)
         {
@@ -445,8 +445,8 @@ internal class StepBly2
         }
       else
         {
-        LC.start = (double[])E.VERTEX_POINT2.punto.Clone();
-        LC.end = (double[])E.VERTEX_POINT1.punto.Clone();
+        LC.start = (double[])E.VERTEX_POINT1.punto.Clone();
+        LC.end = (double[])E.VERTEX_POINT2.punto.Clone();
         }
       }
     else if (!E.versoE)
