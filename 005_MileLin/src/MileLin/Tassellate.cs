@@ -427,7 +427,7 @@ namespace MileLin
 						}
 						Loops[L].Ed.Insert(j + numCut, new DelaEdge(i1, i2, Vertex));
 						Loops[L].Ed.RemoveAt(j);
-						j += numCut;
+						j += numCut - 1;
 					}
 				}
 			}
