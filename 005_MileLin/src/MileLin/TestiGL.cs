@@ -111,7 +111,7 @@ namespace MileLin
                 // Glyphs missing from the cache are built and stored.
                 if (CC[kk] == null)
                 {
-                    CC[kk] = new Character(c[kk], CreaCurve(c[kk].ToString(), null, fontScritta, L.H), L.H);
+                    CC[kk] = new Character(c[kk], CreaCurve(c[kk].ToString(), null, fontScritta, L.H) ?? new List<EdgeBly>(), L.H);
                     L.LC.Add(CC[kk]);
                 }
             }
