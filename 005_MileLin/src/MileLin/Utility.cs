@@ -197,6 +197,7 @@ namespace MileLin
                 if (okOnVA) break;
                 okOnVA = true;
                 Centers.Clear();
+                if (Radius != null) Radius.Clear();
                 OldCenter.Clear();
                 Tan.Clear();
                 double StepSizeV;
@@ -210,6 +211,7 @@ namespace MileLin
                 int Interv = 1;
                 bool Equiv = false;
                 aux = 0;
+                RMed = 0;
                 // The loop runs one step past the maximum so the last sample is clamped exactly to
                 // MinMax[1]. For example, with a range of 0 to 1 and DivPunti 4, the samples are
                 // 0, .25, .5, .75, 1.
@@ -1977,6 +1979,11 @@ namespace MileLin
                     {
                         Poles.Add(new double[] { Knots[i][0], Knots[i][1], Knots[i][2], 1 });
                         Poles.Add(new double[] { Knots[i][0] + Tan[i][0] * divLenP, Knots[i][1] + Tan[i][1] * divLenP, Knots[i][2] + Tan[i][2] * divLenP, 1 });
+                        if (i == Knots.Count - 2)
+                        {
+                            Poles.Add(new double[] { Knots[i + 1][0] - Tan[i + 1][0] * divLenP, Knots[i + 1][1] - Tan[i + 1][1] * divLenP, Knots[i + 1][2] - Tan[i + 1][2] * divLenP, 1 });
+                            Poles.Add(new double[] { Knots[i + 1][0], Knots[i + 1][1], Knots[i + 1][2], 1 });
+                        }
                     }
                     else
                     {
