@@ -363,7 +363,7 @@ int num_vertex=100*3;
             // deltaH is the distance of the first profile point from the axis, so it becomes the
             // radius of the first rim circle.
             double deltaH=UtilityDistance.DistanceVertexToLine(EE[0].start, POnAxis,ZA,point_on_Axis);
-            OldH=point_on_Axis[2];
+            OldH=point_on_Axis[0]*ZA[0]+point_on_Axis[1]*ZA[1]+point_on_Axis[2]*ZA[2];
             // A point closer than 0.001 to the axis closes the solid with a point loop instead of
             // a circle.
             if (deltaH > 0.001)
@@ -428,7 +428,7 @@ int num_vertex=100*3;
                // If the axial coordinate of the rim centre has not changed, the edge is treated as
                // perpendicular to the axis and the face becomes a plane; the edge curve is cleared
                // for that case.
-               if (Math.Abs(OldH - point_on_Axis[2]) < 0.001)
+               if (Math.Abs(OldH - (point_on_Axis[0]*ZA[0]+point_on_Axis[1]*ZA[1]+point_on_Axis[2]*ZA[2])) < 0.001)
                {
                   
                    EE[i].CBly = null;
@@ -444,7 +444,7 @@ int num_vertex=100*3;
                }
             col.Faces.Add(Faccia);
             // OldH is updated after the face so the next comparison is against this edge's end.
-            OldH=point_on_Axis[2];
+            OldH=point_on_Axis[0]*ZA[0]+point_on_Axis[1]*ZA[1]+point_on_Axis[2]*ZA[2];
            
           }
           int num_vertex=30000*3;
@@ -560,6 +560,12 @@ public static ParteBly ParteRevolved2(List<EdgeBly> CL, double[] center, double[
        
         E.Add(new EdgeBly(C,new double[]{0,2*Math.PI}));
         fac.TassellateFace(cil,vert,point1,correcellino,index,false);
+        cil.ResizeColorArrays();
+        fac.CalcolaBox();
+        cil.Colors[0].Faces.Add(fac);
+        cil.Colors[0].NV=fac.num_vertex;
+        cil.Colors[0].NT=fac.num_tri;
+        cil.CalcolaBox();
          
         CC.MB.Add(cil);
       
@@ -887,7 +893,7 @@ bool first=true;
                         // max keeps the v value with the largest magnitude, min the smallest
                         // magnitude; both are signed.
                         if (Math.Abs(max) < minvv) max = minv;
-                        if (minvv < min) min = minv;
+                        if (minvv < Math.Abs(min)) min = minv;
                      }
                  }
                  else
