@@ -258,7 +258,7 @@ namespace MileLin
                 for (int i = 0; i < 3; i++)
                 {
                     midPointAB[i] = (box[i] + box[3 + i]) / 2;
-                    halfLensAB[i] = (box[3 + i] - box[i]);
+                    halfLensAB[i] = (box[3 + i] - box[i]) / 2;
                 }
                 aabb.Add(this);
             }
