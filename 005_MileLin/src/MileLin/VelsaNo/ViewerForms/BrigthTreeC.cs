@@ -229,7 +229,7 @@ namespace MileLin.VelsaNo.ViewerForms
             {
                 if (((TreeRow)x).BDO.Count == 0) { return CheckState.Checked; }
                 TreeView.BeginUpdate();
-                if (((TreeRow)x).BDO[0] is ComponenteBlyR && ((ComponenteBlyR)((TreeRow)x).BDO[0]).hiddenByRefSet){return CheckState.Indeterminate;}
+                if (((TreeRow)x).BDO[0] is ComponenteBlyR && ((ComponenteBlyR)((TreeRow)x).BDO[0]).hiddenByRefSet){TreeView.EndUpdate(); return CheckState.Indeterminate;}
                 // A closed part is opened before it is made visible, so ticking a closed component
                 // both loads and shows it.
                 if (((TreeRow)x).BDO[0] is ComponenteBlyR && ((ComponenteBlyR)((TreeRow)x).BDO[0]).Part.isClosed && newValue == CheckState.Checked)
