@@ -22,7 +22,8 @@ namespace MileLin
         //flags
         private bool checktransl;
         private bool checkrot;
-        private bool checkscale;
+        // Set before the first Transform is read, which ReadMesh does before it sets the flags.
+        private bool checkscale = true;
         private bool checkmat;
         private bool checktrasp;
         private bool checkfaceset;
@@ -283,6 +284,7 @@ namespace MileLin
             {
                 return 0;
             }
+            wordindex = start;
             // check the word to terminate the reading
             wordindexend = end;
             // Check all the occurrence of "["
@@ -499,6 +501,7 @@ namespace MileLin
                 CTransform Trasform = new CTransform();
                 Trasform.Clear();
                 double X = 0, Y = 0, Z = 0, A = 0;
+                Matrix4d Sm = Matrix4d.Identity;
                 if (FindWord("translation", 10) && wordindex<partemax)
                 {
                     Reset = true;
@@ -528,6 +531,7 @@ namespace MileLin
                     if (Reset)
                     {
                         Trasform.SetScale(new double[] { X, Y, Z });
+                        Sm = Matrix4d.Scale(X, Y, Z);
                     }
                 }
                 if (Reset)
@@ -537,6 +541,7 @@ namespace MileLin
                     Trm.Transpose();
                     if (Rt.X == 0 && Rt.Y == 0 && Rt.Z == 0)
                     {
+                        Trm = Matrix4d.Mult(Trm, Sm);
                         Trasform_Matrix4d_to_double(ref Trm, m_Transform_Mat);
                     }
                     else
@@ -544,6 +549,7 @@ namespace MileLin
                         var Rm = Matrix4d.Rotate(Rt, Trasform.GetValueRotation());
                         Rm.Transpose();
                         var T = Matrix4d.Mult(Trm, Rm);
+                        T = Matrix4d.Mult(T, Sm);
 
                         Trasform_Matrix4d_to_double(ref T, m_Transform_Mat);
                     }
@@ -610,6 +616,7 @@ namespace MileLin
                 else
                 {
                     R = G = B = 0.5f;
+                    Trasp = 1.0f;
                 }
                 //Set the default color to the current face
                 if (DefFound)
@@ -706,6 +713,7 @@ namespace MileLin
                     else
                     {
                         R = G = B = 0.5f;
+                        Trasp = 1.0f;
                     }
                     //Set the default color to the current face
                     if (DefFound)
@@ -863,7 +871,7 @@ namespace MileLin
                 checkcoordindex = false;
                 CountCoordIndex = 0;
                 ok = true;
-                while (CountCoordIndex < count && idx + 3 <= indicitriangolo.Length)
+                while (CountCoordIndex + 3 <= count / 3 && idx + 3 <= indicitriangolo.Length)
                 {
                     indicitriangolo[idx++] = (UInt16)(CountCoordIndex + Sfalsa);
                     indicitriangolo[idx++] = (UInt16)(CountCoordIndex + 1 + Sfalsa);
