@@ -13,7 +13,7 @@ namespace Triangulator
         public int p1;
         public int p2;
         public int p3;
-        static double EPS = 0.02220446049250313;
+        static double EPS = 2.220446049250313e-16;
 
         public double[] minMax;
         public double[] pp1;
