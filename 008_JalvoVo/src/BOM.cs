@@ -1048,7 +1048,11 @@ namespace JalvoVo
                     {
                         string L1, L2;
 
-                        int a = F1.FindOrientIndex(q);
+                        UInt32 idCnfCT = q;
+                        if (F1.FaseMacchinaOn)
+                            idCnfCT += 9;
+
+                        int a = F1.FindOrientIndex(idCnfCT);
 
                         // Orientation indices 0 to 5 map to axis directions. Any other index
                         // writes the rotation part of the view matrix instead.
@@ -1059,11 +1063,11 @@ namespace JalvoVo
                         else if (a == 4) L2 = "Z+";
                         else if (a == 5) L2 = "Z-";
                         else
-                            L2 = "AX=" + Convert.ToString(F1.doclist[(int)q][0].mview[0]) + " - " + Convert.ToString(F1.doclist[(int)q][0].mview[4]) + " - " + Convert.ToString(F1.doclist[(int)q][0].mview[8]) + "." +
-                                 "AY=" + Convert.ToString(F1.doclist[(int)q][0].mview[1]) + " - " + Convert.ToString(F1.doclist[(int)q][0].mview[5]) + " - " + Convert.ToString(F1.doclist[(int)q][0].mview[9]) + "." +
-                                 "AZ=" + Convert.ToString(F1.doclist[(int)q][0].mview[2]) + " - " + Convert.ToString(F1.doclist[(int)q][0].mview[6]) + " - " + Convert.ToString(F1.doclist[(int)q][0].mview[10]) + ".";
+                            L2 = "AX=" + Convert.ToString(F1.doclist[(int)idCnfCT][0].mview[0]) + " - " + Convert.ToString(F1.doclist[(int)idCnfCT][0].mview[4]) + " - " + Convert.ToString(F1.doclist[(int)idCnfCT][0].mview[8]) + "." +
+                                 "AY=" + Convert.ToString(F1.doclist[(int)idCnfCT][0].mview[1]) + " - " + Convert.ToString(F1.doclist[(int)idCnfCT][0].mview[5]) + " - " + Convert.ToString(F1.doclist[(int)idCnfCT][0].mview[9]) + "." +
+                                 "AZ=" + Convert.ToString(F1.doclist[(int)idCnfCT][0].mview[2]) + " - " + Convert.ToString(F1.doclist[(int)idCnfCT][0].mview[6]) + " - " + Convert.ToString(F1.doclist[(int)idCnfCT][0].mview[10]) + ".";
 
-                        foreach (Cube cb in F1.cubelist[(int)q])
+                        foreach (Cube cb in F1.cubelist[(int)idCnfCT])
                         {
                             foreach (ListOfHoles LoF in cb.Out)
                             {
@@ -1076,9 +1080,9 @@ namespace JalvoVo
                                         for (int y = 0; y < sede.Pila.Count; y++)
                                         {
                                             BC.SplitEvmerelCode(sede.Pila[y].Code, out string Cd, out string BD22, out string BD23, out string BD26, out string BD24, out string BD25, out string BD28, out string BD29);
-                                            // BD29 must have at least one character, because
+                                            // An empty BD29 contributes nothing, because
                                             // Substring(1) throws on an empty string.
-                                            string BD30 = BD22 + "_" + BD23 + "_" + BD24 + "_" + BD26 + "_" + BD29.Substring(1);
+                                            string BD30 = BD22 + "_" + BD23 + "_" + BD24 + "_" + BD26 + "_" + (BD29.Length > 0 ? BD29.Substring(1) : "");
                                             BD30 = BD30.Replace("__", "_");
                                             L1 = L1 + "," + BD30; ;
                                         }
@@ -1086,7 +1090,7 @@ namespace JalvoVo
 
                                         ctr[0] = sede.ct.X;
                                         ctr[1] = sede.ct.Y;
-                                        ctr[2] = F1.doclist[(int)q][2].mview[14];
+                                        ctr[2] = F1.doclist[(int)idCnfCT][2].mview[14];
 
                                         sw.WriteLine(L2 + "," + "M" + sede.sizeInSede.Size.ToString() + ",X=" + Convert.ToString(Math.Round(ctr[0], 3)) + ",Y=" + Convert.ToString(Math.Round(ctr[1], 3)) + ",Z=" + Convert.ToString(Math.Round(ctr[2], 3)) + ",Breils:" + L1 );
                                     }
