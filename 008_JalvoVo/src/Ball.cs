@@ -57,6 +57,7 @@ namespace JalvoVo
         public Ball(ListOfHoles LoH_, Ball _BL)
         {
             Init();
+            LoH = LoH_;
 
             // The height, required flag, tag and element codes are carried over only into a
             // machine-phase cube, and only for a required seat that the form lists as copied.
@@ -922,7 +923,7 @@ namespace JalvoVo
                 if (LoH.parentCube.Type != TableType.FASE_MACCHINA)
                 {
                     FaceIntersectingCylinder(F1.doclist[(int)F1.currentST][idoc].Stock, vp11, vp22, rh, LF);
-                    FaceIntersectingCylinder(F1.doclist[(int)F1.currentST][idoc].Stock, vp11, vp33, rb, LF);
+                    FaceIntersectingCylinder(F1.doclist[(int)F1.currentST][idoc].Stock, vp22, vp33, rb, LF);
                 } else if (isOnStock)
                 {
                     FaceIntersectingCylinder(F1.doclist[(int)F1.currentST][idoc].Stock, vp33, vp22, rh, LF);
