@@ -169,9 +169,8 @@ namespace JalvoVo
             StreamReader sr = File.OpenText(path1);
             sr.BaseStream.Seek(0, SeekOrigin.End);
             // Only the last 2500 characters of the file are read, so the MELNOTOR and OUT blocks must
-            // sit near the end; a file shorter than 2500 bytes makes Position negative and the
-            // setter throws.
-            sr.BaseStream.Position -= 2500;
+            // sit near the end; a file shorter than 2500 bytes is read whole.
+            sr.BaseStream.Position = Math.Max(0, sr.BaseStream.Position - 2500);
             String s = sr.ReadToEnd();
             if (s.IndexOf("MELNOTOR {") >= 0)
             {
@@ -216,8 +215,8 @@ namespace JalvoVo
                     l = l.Substring(x);
                     l = l.Substring(0, l.IndexOf('}'));
                     // MELNOTORDes can be null here when no MELNOTOR block had description lines, and then
-                    // Length throws.
-                    Array.Resize(ref MELNOTORDes, MELNOTORDes.Length + 1);
+                    // a new one-entry array is made.
+                    Array.Resize(ref MELNOTORDes, (MELNOTORDes == null ? 0 : MELNOTORDes.Length) + 1);
                     MELNOTORDes[MELNOTORDes.Length - 1] = "Size In: " + l + " \r\n";
                 }
 
