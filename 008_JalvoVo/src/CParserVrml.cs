@@ -458,9 +458,9 @@ namespace JalvoVo
 
                 if (valid)                                                              //salvo la matrice di rototraslazione buonaparte dei pezzi
                 {
-                    // Only rotation and translation go into the matrix; T's scale is not used
-                    // here.
+                    // Translation, rotation and then T's scale go into the matrix.
                     OpenTK.Matrix4d MatTransl = OpenTK.Matrix4d.CreateTranslation(T.GetTranslation().x(), T.GetTranslation().y(), T.GetTranslation().z());
+                    OpenTK.Matrix4d MatScale = OpenTK.Matrix4d.Scale(T.GetScale().x(), T.GetScale().y(), T.GetScale().z());
                     OpenTK.Matrix4d MatRota;
                     OpenTK.Vector3d Vec = new OpenTK.Vector3d(T.GetRotation().x(), T.GetRotation().y(), T.GetRotation().z());
                     // The OpenTK matrices are transposed before they are combined and copied into
@@ -468,15 +468,18 @@ namespace JalvoVo
                     MatTransl.Transpose();
 
 
-                    // A zero rotation axis cannot be passed to Rotate, so only the translation is
-                    // stored.
+                    // A zero rotation axis cannot be passed to Rotate, so only the translation and
+                    // scale are stored.
                     if (Vec.X == 0 && Vec.Y == 0 && Vec.Z == 0)
+                    {
+                        MatTransl = OpenTK.Matrix4d.Mult(MatTransl, MatScale);
                         MileLin.Wrlm.Trasform_Matrix4d_to_double(ref MatTransl, CScene.m_Transform_Mat);
+                    }
                     else
                     {
                         MatRota = OpenTK.Matrix4d.Rotate(Vec, T.GetValueRotation());
                         MatRota.Transpose();
-                        OpenTK.Matrix4d Temp = OpenTK.Matrix4d.Mult(MatTransl, MatRota);
+                        OpenTK.Matrix4d Temp = OpenTK.Matrix4d.Mult(OpenTK.Matrix4d.Mult(MatTransl, MatRota), MatScale);
                         MileLin.Wrlm.Trasform_Matrix4d_to_double(ref Temp, CScene.m_Transform_Mat);
                     }
                 }
@@ -538,6 +541,7 @@ namespace JalvoVo
                     blue = V;
                     green = V;
                     red = V;
+                    transp = 1;
                 }
 
                 if (def)
@@ -628,6 +632,7 @@ namespace JalvoVo
                         blue = V;
                         green = V;
                         red = V;
+                        transp = 1;
                     }
                     if (def)
                         MaterialsDiffuse.Add(new double[4] { red, green, blue, transp });
