@@ -196,10 +196,10 @@ namespace JalvoVo
 
         public int Collinear(CVector3d pVector)
         {
-            double num = pVector.x() / this.m_coords[0];
-            double num2 = pVector.y() / this.m_coords[1];
-            double num3 = pVector.z() / this.m_coords[2];
-            if (num == num2 && num2 == num3)
+            double num = pVector.y() * this.m_coords[2] - pVector.z() * this.m_coords[1];
+            double num2 = pVector.z() * this.m_coords[0] - pVector.x() * this.m_coords[2];
+            double num3 = pVector.x() * this.m_coords[1] - pVector.y() * this.m_coords[0];
+            if (num == 0.0 && num2 == 0.0 && num3 == 0.0)
             {
                 return 1;
             }
@@ -208,10 +208,10 @@ namespace JalvoVo
 
         public int Collinear(ref CVector3d vector)
         {
-            double num = vector.x() / this.m_coords[0];
-            double num2 = vector.y() / this.m_coords[1];
-            double num3 = vector.z() / this.m_coords[2];
-            if (num == num2 && num2 == num3)
+            double num = vector.y() * this.m_coords[2] - vector.z() * this.m_coords[1];
+            double num2 = vector.z() * this.m_coords[0] - vector.x() * this.m_coords[2];
+            double num3 = vector.x() * this.m_coords[1] - vector.y() * this.m_coords[0];
+            if (num == 0.0 && num2 == 0.0 && num3 == 0.0)
             {
                 return 1;
             }
@@ -246,7 +246,7 @@ namespace JalvoVo
 
         public static CVector3d operator -(double u, CVector3d v)
         {
-            v.Set(v.x() - u, v.y() - u, v.z() - u);
+            v.Set(u - v.x(), u - v.y(), u - v.z());
             return v;
         }
 
