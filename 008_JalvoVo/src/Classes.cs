@@ -105,7 +105,17 @@ namespace JalvoVo
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                for (int i = 0; i < 4; i++)
+                {
+                    // Zero is normalised so that 0.0 and -0.0, which compare equal, hash alike.
+                    double c = (color[i] == 0.0) ? 0.0 : color[i];
+                    hash = hash * 31 + c.GetHashCode();
+                }
+                return hash;
+            }
         }
     }
 }
