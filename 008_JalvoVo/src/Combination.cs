@@ -171,7 +171,7 @@ namespace JalvoVo
 				}
 			}
 			LastP = Pila [i - 1];
-			H = HL [i - 1];
+			H = HL.Count > 0 ? HL [HL.Count - 1] : H;
 			use_ring = Pila [i - 1].Contains ("RING");
 			if (!use_ring) {
 				HRing = 0;
