@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows.Forms;
 using MileLin;
 
@@ -17,6 +18,10 @@ namespace JalvoVo
         public int type;
         private double[] PR;
         private double[] Eq = new double[4];
+        private static string Inv(double v)
+        {
+            return v.ToString(CultureInfo.InvariantCulture);
+        }
         public ListadiForiperFaccia()
         {
             Fori = new List<Foro>();
@@ -84,7 +89,6 @@ namespace JalvoVo
             // Holes with Size below 6 are ignored entirely, so they neither add a size nor get a
             // projected origin.
             if (F.Size < 6) return;
-            if (!Sizes.Contains(F.Size)) Sizes.Add(F.Size);
             F.O = new double[3];
             double[] O1 = new double[3];
             double[] O2 = new double[3];
@@ -129,6 +133,7 @@ namespace JalvoVo
                 }
 
                 if (!Fori.Contains(F)) Fori.Add(F);
+                if (!Sizes.Contains(F.Size)) Sizes.Add(F.Size);
             }
             else
             {
@@ -158,10 +163,10 @@ namespace JalvoVo
                         Appo += "IN" + " [" + CRLF;
 
                 Appo += "SIZE {" + size + "}" + CRLF;
-                Appo += "ORIGIN {" + O[0] + "," + O[1] + "," +  O[2] + "}" +  CRLF;
-                Appo += "X {" + X[0] + "," + X[1] + "," + X[2] + "}" + CRLF;
-                Appo += "Y {" + Y[0] + "," + Y[1] + "," + Y[2] + "}" + CRLF;
-                Appo += "Z {" + N[0] + "," + N[1] + "," + N[2] + "}" + CRLF;
+                Appo += "ORIGIN {" + Inv(O[0]) + "," + Inv(O[1]) + "," +  Inv(O[2]) + "}" +  CRLF;
+                Appo += "X {" + Inv(X[0]) + "," + Inv(X[1]) + "," + Inv(X[2]) + "}" + CRLF;
+                Appo += "Y {" + Inv(Y[0]) + "," + Inv(Y[1]) + "," + Inv(Y[2]) + "}" + CRLF;
+                Appo += "Z {" + Inv(N[0]) + "," + Inv(N[1]) + "," + Inv(N[2]) + "}" + CRLF;
                 Appo += "BCKHOLES {" + CRLF;
                 // The header is copied before CONIC is appended, so that a second block for the
                 // other hole kind can reuse the same header.
@@ -183,7 +188,7 @@ namespace JalvoVo
                             // (1,0,0) and Y = (0,1,0) gives 10,5.
                             P[0] = Math.Round(((F.O[0] - O[0]) * X[0] + (F.O[1] - O[1]) * X[1] + (F.O[2] - O[2]) * X[2]), 1);
                             P[1] = Math.Round(((F.O[0] - O[0]) * Y[0] + (F.O[1] - O[1]) * Y[1] + (F.O[2] - O[2]) * Y[2]), 1);
-                            Appo  += P[0] + "," + P[1] + CRLF;
+                            Appo  += Inv(P[0]) + "," + Inv(P[1]) + CRLF;
                         }
                         else mix = true;
                     }
@@ -204,7 +209,7 @@ namespace JalvoVo
                             {
                                 P[0] = Math.Round(((F.O[0] - O[0]) * X[0] + (F.O[1] - O[1]) * X[1] + (F.O[2] - O[2]) * X[2]), 1);
                                 P[1] = Math.Round(((F.O[0] - O[0]) * Y[0] + (F.O[1] - O[1]) * Y[1] + (F.O[2] - O[2]) * Y[2]), 1);
-                                Appo +=  P[0] + "," + P[1] + CRLF;
+                                Appo +=  Inv(P[0]) + "," + Inv(P[1]) + CRLF;
 
                             }
 
@@ -292,11 +297,11 @@ namespace JalvoVo
                         if (modulotrovafori)
                         {
                             // Grouped faces are removed so they cannot seed another hole, and i is
-                            // reset to restart the scan over the shrunk list. Because i is set to
-                            // 0 and the loop then increments it, index 0 is not rescanned.
+                            // reset to restart the scan over the shrunk list. i is set to -1 so
+                            // that the loop increment brings the scan back to index 0.
                             foreach (CMesh3d f in Foro.Elements) Faces.Remove(f);
                             sizeFace -= Foro.Elements.Count;
-                            i = 0;
+                            i = -1;
                         }
                     }
 
