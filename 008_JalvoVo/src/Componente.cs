@@ -153,7 +153,7 @@ namespace JalvoVo
                     Vertical = false;
                 }
                
-                mindistancesetted =Convert.ToDouble(MDS) ;
+                mindistancesetted =Convert.ToDouble(MDS, System.Globalization.CultureInfo.InvariantCulture) ;
                 
             }
             else
