@@ -89,7 +89,7 @@ namespace JalvoVo
             }
             else
             {
-                this.CreateButton.Enabled = true;
+                this.CreateButton.Enabled = this.Fname.Text.Length > 0;
                 this.Fname.BackColor = Color.White;
             }
         }
