@@ -520,13 +520,13 @@ namespace JalvoVo
 		}
 
 		/// <summary>
-		/// Returns the first entry, in BLL order, whose name compares &gt;= M as a string, or null
+		/// Returns the first entry, in BLL order, whose name equals M as a string, or null
 		/// if none does.
 		/// </summary>
 		public EvmerelM FindBL (string M)
 		{
 			foreach (EvmerelM B in this.BLL) {
-				if (String.Compare (M, B.M) <= 0) {
+				if (String.Compare (M, B.M) == 0) {
 					return B;
 				}
 			}
