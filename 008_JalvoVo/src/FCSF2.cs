@@ -570,7 +570,10 @@ namespace JalvoVo
                 BC.SplitEvmerelCode(B.Pila[i].Code, out size_str, out side_str, out chi_str, out h_str, out mat_str, out eln_str, out type_str, out m12_str);
                 // The image file name comes from the split code fields, and the leading character
                 // of m12_str is dropped. Empty fields leave "__", which is collapsed to "_".
-                clampname = side_str + "_" + chi_str + "_" + mat_str + "_" + h_str+ "_" + m12_str.Substring(1);
+                if (m12_str.Length > 0)
+                    clampname = side_str + "_" + chi_str + "_" + mat_str + "_" + h_str+ "_" + m12_str.Substring(1);
+                else
+                    clampname = B.Pila[i].Code.Replace('x', '_');
                 clampname = clampname.Replace("__", "_");
                                      
                 // CurSize follows the size of each part, so after this call it holds the size of
@@ -1282,10 +1285,25 @@ namespace JalvoVo
                 ret.Add(tempPila);
             return ret;
         }
+        private static int CompareSizes(string a, string b)
+        {
+            int x, y;
+            if (a.Length > 1 && b.Length > 1 && int.TryParse(a.Substring(1), out x) && int.TryParse(b.Substring(1), out y))
+                return x.CompareTo(y);
+            return a.CompareTo(b);
+        }
+        private static string CodeToFileName(string code)
+        {
+            string size_str, side_str, chi_str, mat_str, h_str, eln_str, type_str, m12_str;
+            BC.SplitEvmerelCode(code, out size_str, out side_str, out chi_str, out h_str, out mat_str, out eln_str, out type_str, out m12_str);
+            if (m12_str.Length > 0)
+                return (side_str + "_" + chi_str + "_" + mat_str + "_" + h_str + "_" + m12_str.Substring(1) + ".melnotor").Replace("__", "_");
+            return code.Replace('x', '_') + ".melnotor";
+        }
         /// <summary>
         /// Accepts a stack only when every adapter-separated group matches some known combination.
-        /// Group sizes must also never increase from one group to the next, and that is compared as
-        /// strings with CompareTo.
+        /// Group sizes must also never increase from one group to the next, and that is compared by
+        /// the number after the leading character of the size.
         /// </summary>
         private bool CheckTemp(Ball sd, List<string> tempPila, List<string> found2)
         {
@@ -1296,9 +1314,14 @@ namespace JalvoVo
             foreach (List<string> newtp in tp)
             {
                 
+                if (newtp.Count == 0)
+                {
+                    found = true;
+                    continue;
+                }
                 BC.SplitEvmerelCode(newtp[0], out size_str, out side_str, out chi_str, out h_str, out mat_str, out eln_str, out type_str, out m12_str);
                 if(lastsizecheck!=null)
-                    if(size_str.CompareTo(lastsizecheck)>0)
+                    if(CompareSizes(size_str, lastsizecheck)>0)
                         return false;
                 lastsizecheck = size_str;
                 found = CheckTemp2(sd, newtp, found2);
@@ -1352,10 +1375,10 @@ namespace JalvoVo
                             tempname = set.Pila[i].Replace('x', '_') + ".melnotor";
 
                         // Only the names without their extensions are compared, so a ".melnotor" on
-                        // either side does not matter. found2 is indexed by the same i, so it must
-                        // hold at least as many entries as set.Pila.
+                        // either side does not matter. Each part is compared with the part at the
+                        // same position of the group being checked.
                         if (System.IO.Path.GetFileNameWithoutExtension(tempname) != 
-                                System.IO.Path.GetFileNameWithoutExtension(found2[i])) { break; }
+                                System.IO.Path.GetFileNameWithoutExtension(CodeToFileName(tempPila[i]))) { break; }
                     } 
                     // The loop ran to the end without a break, so every element matched.
                     if (i == set.Pila.Count)
@@ -1635,6 +1658,7 @@ namespace JalvoVo
                         this.toolTip1.SetToolTip(b, s);
                         NumericUpDown n = new NumericUpDown();
                         n.AutoSize = true;
+                        n.Maximum = int.MaxValue;
                         n.Value = 1;
                         n.ValueChanged += new EventHandler(OrderPiece_ValueChanged);
                         n.Margin = new Padding(n.Margin.Left, 40, n.Margin.Right, n.Margin.Bottom);
