@@ -190,7 +190,7 @@ namespace JalvoVo
                         F.N = new double[] { N[0], N[1], N[2] };
                         for (k = prev; k <= i; k++)
                         {
-                            F.Elements.Add(Elements[k]);
+                            F.Elements.Add(ElementsAppo[k].Face);
                             F.ElementsAppo.Add(ElementsAppo[k]);
                         }
                         prev = i + 1;
