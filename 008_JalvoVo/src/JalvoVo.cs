@@ -453,8 +453,8 @@ namespace JalvoVo
                 if (C.LQ.CompareTo(LQ) == 0 && C.HQ.CompareTo(HQ) == 0) return C.ToAdd;
                 if (LastNear == null) LastNear = C; else
                 {
-                    int qq1 = C.LQ.CompareTo(LQ); int qq2 = C.LQ.CompareTo(LastNear.LQ);
-                    int qq3 = C.HQ.CompareTo(HQ); int qq4 = C.HQ.CompareTo(LastNear.HQ);
+                    int qq1 = C.LQ.CompareTo(LQ); int qq2 = LastNear.LQ.CompareTo(LQ);
+                    int qq3 = C.HQ.CompareTo(HQ); int qq4 = LastNear.HQ.CompareTo(HQ);
                     // The candidate replaces LastNear when it falls on the other side of the
                     // wanted Q than LastNear does, on either the lower or the higher code, in
                     // ordinal string order. With LQ "B" and LastNear.LQ "C", a rule with LQ "A"
