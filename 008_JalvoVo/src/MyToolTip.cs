@@ -58,6 +58,10 @@ namespace JalvoVo
         }
 
         public void HideC() {
+            if (parentCtrl.InvokeRequired) {
+                parentCtrl.BeginInvoke(new MethodInvoker(HideC));
+                return;
+            }
             this.Visible = false;
         }
 
