@@ -1003,7 +1003,7 @@ namespace JalvoVo
                 double[] MLM = new double[16];
                 F1.doclist[F1.currentST][num].GetMatrix(MLM);
                 Matrix4d RR = OpenTK.Matrix4d.Identity;
-                if (comboBox1.SelectedIndex == 0)
+                if (comboBox1.SelectedIndex == 0 || comboBox1.SelectedIndex == 3)
                 {
                     Utility.TransformVector(Vect1, MLM, Vect1);
                     RR = RotateAxistoAxis(ref Vect1, 0, 0, 1);
@@ -1047,7 +1047,7 @@ namespace JalvoVo
                 Vect2[1] = new CVector3d(Box2X, Box2Y, Box2Z);
                 // A scalar product above 0.99 (about 8° apart for unit normals) means the faces
                 // give no usable second direction. The selection is reset and nothing is applied.
-                if (Utility.Scalar(Vect2[0], Vect2[1]) > 0.99)
+                if (Math.Abs(Utility.Scalar(Vect2[0], Vect2[1])) > 0.99)
                 {
                     MessageBox.Show("The selected faces cant'be parallel", "Error");
                     this.ResetButton_Click(null, null);
@@ -1187,6 +1187,12 @@ namespace JalvoVo
         private void RoundButton_Click(object sender, EventArgs e)
         {
             double[] angles = new double[3];
+            double tmp;
+            NumberStyles styles = NumberStyles.Float | NumberStyles.AllowThousands;
+            if (!double.TryParse(XAngle.Text, styles, culture, out tmp) || !double.TryParse(YAngle.Text, styles, culture, out tmp) || !double.TryParse(ZAngle.Text, styles, culture, out tmp))
+                return;
+            if (clickneeded == 2 && (!double.TryParse(XAngle2.Text, styles, culture, out tmp) || !double.TryParse(YAngle2.Text, styles, culture, out tmp) || !double.TryParse(ZAngle2.Text, styles, culture, out tmp)))
+                return;
             // Both buttons share this handler. RoundButton rounds to DecimalRound places (1..5),
             // while button1 applies the typed values as they are.
             if ((Button)sender == RoundButton)
