@@ -171,10 +171,10 @@ namespace JalvoVo
         /// <summary>
         /// Returns the hash code for this instance.
         /// </summary>
-        /// <returns>For now, returns base.GetHashCode()</returns>
+        /// <returns>A hash built from the X__ and Y__ values that equality compares.</returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return unchecked((X__.GetHashCode() * 397) ^ Y__.GetHashCode());
         }
     }
 }
