@@ -302,7 +302,7 @@ namespace JalvoVo
 
                     // Only a seat that already carries a pile or is selected clears its
                     // neighbours. Empty, unselected seats never hide others.
-                    if (  possibleSedi[a].Pila.Count != 0 || possibleSedi[a].isselected)
+                    if (  (possibleSedi[a].Pila != null && possibleSedi[a].Pila.Count != 0) || possibleSedi[a].isselected)
                     {
                         if (possibleSedi[a].isVisible())
                         {
