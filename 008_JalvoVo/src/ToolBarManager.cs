@@ -144,12 +144,29 @@ namespace JalvoVo
             }
             else
             {
-                // Deserialize is outside any try. A corrupt file, or one naming a type the binder
-                // rejects, throws out of LoadSettings.
+                // A corrupt file, or one naming a type the binder rejects, gets the same defaults
+                // as a missing file.
                 IFormatter formatter  = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new SettingsTypeBinder() };
-                Stream stream         = new FileStream(Path.Combine(OpenGLForm.WritingPath, "GuideLine.sett"), FileMode.Open, FileAccess.Read, FileShare.Read);
-                SavedSettings SS      = (SavedSettings)formatter.Deserialize(stream);
-                stream.Close();
+                SavedSettings SS;
+                try
+                {
+                    using (Stream stream         = new FileStream(Path.Combine(OpenGLForm.WritingPath, "GuideLine.sett"), FileMode.Open, FileAccess.Read, FileShare.Read))
+                    {
+                        SS = (SavedSettings)formatter.Deserialize(stream);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    F1.MousePanCombination            = MouseButtons.Right | MouseButtons.Middle;
+                    F1.MouseZoomCombination           = MouseButtons.Left | MouseButtons.Middle;
+                    F1.MouseRotateCombination         = MouseButtons.Middle;
+                    F1.MouseZoomCombinationmodifier   = Keys.None;
+                    F1.MouseRotateCombinationmodifier = Keys.None;
+                    F1.MousePanCombinationModifier    = Keys.None;
+                    F1.BestSizeCombo.SelectedIndex = 4;
+                    F1.machineChecked = true;
+                    return;
+                }
                 try
                 {
                     F1.ShowWarning = SS.ShowWarning;
@@ -343,11 +360,20 @@ namespace JalvoVo
         {      
             if (File.Exists(Path.Combine(OpenGLForm.WritingPath, "TB.loc")) == false) return;
             IFormatter formatter     = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new SettingsTypeBinder() };
-            Stream stream            = new FileStream(Path.Combine(OpenGLForm.WritingPath, "TB.loc"), FileMode.Open, FileAccess.Read, FileShare.Read);
             // The list was sorted by SortTBar before saving, and splitting it by panel below keeps
-            // that order within each panel.
-            List<ToolStripSettings> tsSettings = (List<ToolStripSettings>)formatter.Deserialize(stream);
-            stream.Close();
+            // that order within each panel. An unreadable file leaves the current layout.
+            List<ToolStripSettings> tsSettings;
+            try
+            {
+                using (Stream stream            = new FileStream(Path.Combine(OpenGLForm.WritingPath, "TB.loc"), FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    tsSettings = (List<ToolStripSettings>)formatter.Deserialize(stream);
+                }
+            }
+            catch (Exception ex)
+            {
+                return;
+            }
             if (tsSettings == null || tsSettings.Count == 0) return;
             List<ToolStripSettings>[] ts = new List<ToolStripSettings>[4];
             
@@ -441,9 +467,9 @@ namespace JalvoVo
                 {
                     stripPanel = mToolbars.BottomToolStripPanel;
                 }
-                // A panel with no strips is skipped. Otherwise SetList is expected to hold at
-                // least one entry, since its last item is read.
-                if (stripPanel.Controls.Count != 0)
+                // A panel with no strips, or with no saved entries, is skipped. Otherwise the
+                // last SetList item is read.
+                if (stripPanel.Controls.Count != 0 && SetList.Count != 0)
                 {
                     ToolStrip tSCtr             = (ToolStrip)stripPanel.Controls[0];
                     ToolStripPanel ParentPanel  = (ToolStripPanel)tSCtr.Parent;
@@ -471,8 +497,8 @@ namespace JalvoVo
                         stripPanel.Controls.Clear();
                     }
 
-                    // Only strips whose Name has an entry in SetList are added back. If several
-                    // strips share a name, only the first match is used.
+                    // Strips whose Name has an entry in SetList are added back in saved order. If
+                    // several strips share a name, only the first match is placed this way.
                     for (int i2 = 0; i2 < SetList.Count; i2++)
                     {
                         for (int j2 = 0; j2 < lTool.Count; j2++)
@@ -485,6 +511,14 @@ namespace JalvoVo
                                 stripPanel.Controls.Add(TS);
                                 break;
                             }
+                        }
+                    }
+
+                    for (int j2 = 0; j2 < lTool.Count; j2++)
+                    {
+                        if (!stripPanel.Controls.Contains(lTool[j2]))
+                        {
+                            stripPanel.Controls.Add(lTool[j2]);
                         }
                     }
 
