@@ -350,12 +350,13 @@ namespace JalvoVo
                 OneThroughPrecision = 1.0 / (Precision);
                 ThetaFactor = 2.0 * Math.PI * OneThroughPrecision;
 
-                // Precision / 2 latitude bands, each 2π / Precision high, cover -π/2 to π/2; for 8
+                // Precision / 2 latitude bands (rounded up, the last one stopping at the pole), each
+                // 2π / Precision high, cover -π/2 to π/2; for 8
                 // that is 4 bands of 45°.
-                for (int i = 0; i < (Precision / 2); ++i)
+                for (int i = 0; i < ((Precision + 1) / 2); ++i)
                 {
                     theta1 = i * ThetaFactor - HalfPI;
-                    theta2 = (i + 1) * ThetaFactor - HalfPI;
+                    theta2 = Math.Min((i + 1) * ThetaFactor - HalfPI, HalfPI);
 
                     GL.Begin(BeginMode.QuadStrip);
                     for (uint j = 0; j <= Precision; ++j)
@@ -476,10 +477,10 @@ namespace JalvoVo
                 OneThroughPrecision = 1.0 / (Precision);
                 ThetaFactor = 2.0 * Math.PI * OneThroughPrecision;
 
-                for (int i = 0; i < (Precision / 2); ++i)
+                for (int i = 0; i < ((Precision + 1) / 2); ++i)
                 {
                     theta1 = i * ThetaFactor - HalfPI;
-                    theta2 = (i + 1) * ThetaFactor - HalfPI;
+                    theta2 = Math.Min((i + 1) * ThetaFactor - HalfPI, HalfPI);
 
                     GL.Begin(BeginMode.QuadStrip);
                     // Starting at Precision / 2 sweeps theta3 over half a turn, so the surface is
