@@ -119,7 +119,7 @@ namespace NX2Bly3dLib2
       {
         string nome = StringhePerDOP[i].Split('=')[0];
         for (int pp = 12; pp < StringhePerDOP.Count; pp++)
-          if (nome == StringhePerDOP[pp].Split('=')[0] && (StringhePerDOP[pp].Split('=').Length > 1) && (StringhePerDOP[pp].Split('=')[1].Length > 0))
+          if (pp != i && nome == StringhePerDOP[pp].Split('=')[0] && (StringhePerDOP[pp].Split('=').Length > 1) && (StringhePerDOP[pp].Split('=')[1].Length > 0))
           {
             StringhePerDOP[i] = ((string)StringhePerDOP[pp].Clone());
             StringhePerDOP.RemoveAt(pp);
