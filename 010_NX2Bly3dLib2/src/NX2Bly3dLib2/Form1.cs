@@ -79,11 +79,12 @@ namespace NX2Bly3dLib2
     }
 
     /// <summary>
-    /// Closing the form always opens the log view.
+    /// Closing the form opens the log view when the log exists.
     /// </summary>
     private void Form1_FormClosing(object sender, FormClosingEventArgs e)
     {
-      NX2BlySSta.Errors.ViewLog();
+      if (NX2BlySSta.Errors != null)
+        NX2BlySSta.Errors.ViewLog();
     }
 
     /// <summary>
