@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Collections.Generic;
+using System.Globalization;
 using StepLib;
 
 namespace StepLib
@@ -158,15 +159,15 @@ namespace StepLib
         {
             List<double> ris = new List<double>();
             for (int i = 0; i < campi.Length; i++)
-                ris.Add(Convert.ToDouble(campi[i]));
+                ris.Add(Convert.ToDouble(campi[i], CultureInfo.InvariantCulture));
 
             return ris.ToArray();
         }
         public static string DD(double d)
         {
-            string s= d.ToString();
-            // Whole numbers get a trailing dot, for example 5 becomes "5."; the check depends on
-            // the current culture using "." as its decimal separator.
+            string s= d.ToString(CultureInfo.InvariantCulture);
+            // Whole numbers get a trailing dot, for example 5 becomes "5."; the value is formatted
+            // with the invariant culture, so "." is always the decimal separator.
             if (!s.Contains(".")) return s + ".";
             return s;
         }
