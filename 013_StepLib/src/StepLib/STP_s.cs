@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using System.Windows;
 
@@ -213,15 +214,18 @@ namespace StepLib
             }
             else if (TipoE == EdgeType.B_SPLINE_CURVE_WITH_KNOTS || TipoE == EdgeType.B_SPLINE_CURVE)
             {
-                // B_SPLINE_CURVE_WITH_KNOTS has the entity name as field 0, so the degree is at 1;
-                // after the bounded-curve prefix is removed, the degree is at 0. The control point
-                // list comes right after the degree, and all later fields are kept as raw text.
+                // A named record has the entity name as field 0, so the degree is at 1; after the
+                // bounded-curve prefix is removed, the degree is at 0. The control point list comes
+                // right after the degree, and all later fields are kept as raw text; a plain named
+                // B_SPLINE_CURVE gets the bracket that closes the complex form it is written in.
                 int start = 1;
-                if (TipoE == EdgeType.B_SPLINE_CURVE)
+                if (TipoE == EdgeType.B_SPLINE_CURVE && StepL[EDGE].StartsWith("(BOUNDED_CURVE()B_SPLINE_CURVE"))
                     start = 0;
                 grado = Convert.ToInt32(P[start]);
                 for (int i = start + 2; i < P.Length; i++)
                     ExtraDataE += "," + P[i];
+                if (start == 1 && TipoE == EdgeType.B_SPLINE_CURVE)
+                    ExtraDataE += ")";
                 string[] Q = GM.CampiFunzione(P[start + 1]);
                 for (int i = 0; i < Q.Length; i++)
                     CARTESIAN_POINTs.Add(GM.NumeroRiga(Q[i]));
@@ -522,16 +526,16 @@ namespace StepLib
                         ExtraData = "," + P[2];
                     if (TipoF == FaceType.CONICAL_SURFACE || TipoF == FaceType.TOROIDAL_SURFACE)
                     {
-                        // When useDeg is false the cone or torus angle is taken as radians and
+                        // When useDeg is false the cone angle is taken as radians and
                         // converted to degrees, so 0.5 becomes about 28.65. If the text does not
                         // parse, it is kept unchanged.
-                        if (useDeg)
+                        if (useDeg || TipoF == FaceType.TOROIDAL_SURFACE)
                             ExtraData = "," + P[2] + "," + P[3];
                         else
                         {
                             try
                             {
-                                P[3] = (Convert.ToDouble(P[3]) * 180 / Math.PI).ToString();
+                                P[3] = (Convert.ToDouble(P[3], CultureInfo.InvariantCulture) * 180 / Math.PI).ToString(CultureInfo.InvariantCulture);
                             }
                             catch (Exception)
                             { }
