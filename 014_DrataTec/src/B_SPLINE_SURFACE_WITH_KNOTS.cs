@@ -28,17 +28,17 @@ namespace DrataTec
             string[] funz = GM.CampiFunzione(S);
             if (S.StartsWith("RATIONAL_B_SPLINE_SURFACE"))
             {
-                funz = GM.CampiFunzione(funz[0]);
-                rationalVals = new double[funz.Length][];
-                for (int k = 0; k < funz.Length; k++)
+                string[] pesi = GM.CampiFunzione(funz[0]);
+                rationalVals = new double[pesi.Length][];
+                for (int k = 0; k < pesi.Length; k++)
                 {
-                    if (funz[k].Contains(")"))
+                    if (pesi[k].Contains(")"))
                     {
                         // Cuts each weight row after its first closing parenthesis, so trailing
                         // text in the same field is not parsed as weights.
-                        funz[k] = funz[k].Substring(0, funz[k].IndexOf(")") + 1);
+                        pesi[k] = pesi[k].Substring(0, pesi[k].IndexOf(")") + 1);
                     }
-                    string[] funz2 = GM.CampiFunzione(funz[k]);
+                    string[] funz2 = GM.CampiFunzione(pesi[k]);
                     rationalVals[k] = GM.DoubleArray(funz2);
                 }
 
