@@ -19,9 +19,9 @@ namespace DrataTec
             {
                 this.rgb = new double[]
                 {
-                    System.Convert.ToSingle(funz[1]),
-                    System.Convert.ToSingle(funz[2]),
-                    System.Convert.ToSingle(funz[3])
+                    System.Convert.ToSingle(funz[1], System.Globalization.CultureInfo.InvariantCulture),
+                    System.Convert.ToSingle(funz[2], System.Globalization.CultureInfo.InvariantCulture),
+                    System.Convert.ToSingle(funz[3], System.Globalization.CultureInfo.InvariantCulture)
                 };
             }
             catch (System.Exception)
