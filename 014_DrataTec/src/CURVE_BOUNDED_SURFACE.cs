@@ -35,7 +35,7 @@ namespace DrataTec
             }
             else
                 SURFACE = (SURFACE)StepL[IDt];
-            versoAF =campi[3].Trim() != ".F.";
+            versoAF = true;
         }
 
     }
