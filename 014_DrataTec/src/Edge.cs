@@ -200,12 +200,12 @@ namespace DrataTec
             else if ((TipoE == EdgeType.B_SPLINE_CURVE_WITH_KNOTS) ||
                 (TipoE == EdgeType.B_SPLINE_CURVE))
             {
-                // With knots, every field shifts by one: degree 1, control points 2, closed flag
-                // 4, multiplicities 6, knots 7.
+                // Field 0 is the name in both records: degree 1, control points 2, closed flag
+                // 4, and with knots also multiplicities 6, knots 7.
                 int deltaCampi = 1;
                 if (TipoE == EdgeType.B_SPLINE_CURVE)
                 {
-                    deltaCampi = 0;
+                    deltaCampi = 1;
                 }
                 else
                 {
@@ -251,6 +251,12 @@ namespace DrataTec
                 E2.DIRECTION2 = -1;
             }
             E2.grado = this.grado;
+            E2.R1 = this.R1;
+            E2.R2 = this.R2;
+            E2.isClosed = this.isClosed;
+            E2.knot = this.knot == null ? null : (double[])this.knot.Clone();
+            E2.multiplicicy = this.multiplicicy == null ? null : (int[])this.multiplicicy.Clone();
+            E2.rationalVals = this.rationalVals == null ? null : (double[])this.rationalVals.Clone();
             E2.TipoE = this.TipoE;
             E2.EDGE = this.EDGE; 
             if (this.versoE != null)
