@@ -72,6 +72,8 @@ namespace DrataTec
         {
             Init();
             TipoF = TipoF_;
+            R1 = raggio1;
+            R2 = value2;
             punto = (double[])punto_.Clone();
             Direction1 = (double[])asse_.Clone();
             double normaUno = MileLin.MELNOTORMath.
@@ -332,6 +334,22 @@ namespace DrataTec
             F2.TipoF = this.TipoF;
             F2.gradoU = this.gradoU;
             F2.gradoV = this.gradoV;
+            F2.closedU = this.closedU;
+            F2.closedV = this.closedV;
+            F2.R1 = this.R1;
+            F2.R2 = this.R2;
+            if (this.multi_u != null) F2.multi_u = (int[])this.multi_u.Clone();
+            if (this.multi_v != null) F2.multi_v = (int[])this.multi_v.Clone();
+            if (this.kU != null) F2.kU = (double[])this.kU.Clone();
+            if (this.kV != null) F2.kV = (double[])this.kV.Clone();
+            if (this.rationalVals != null)
+            {
+                F2.rationalVals = new double[this.rationalVals.Length][];
+                for (int i = 0; i < this.rationalVals.Length; i++)
+                {
+                    F2.rationalVals[i] = this.rationalVals[i] == null ? null : (double[])this.rationalVals[i].Clone();
+                }
+            }
 
             if (punto != null)
             {
