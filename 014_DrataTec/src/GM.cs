@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace DrataTec
 {
@@ -14,7 +15,7 @@ namespace DrataTec
         /// </summary>
         public static string DD(double d)
         {
-            string s = d.ToString();
+            string s = d.ToString(CultureInfo.InvariantCulture);
             if (!(s.Contains(".")))
             {
                 return s + ".";
@@ -212,14 +213,14 @@ namespace DrataTec
 
         public static double Double(string campo)
         {
-            return Convert.ToDouble(campo);
+            return Convert.ToDouble(campo, CultureInfo.InvariantCulture);
         }
         public static double[] DoubleArray(string[] campi)
         {
             double[] pts = new double[campi.Length];
             for (int c = 0; c < campi.Length; c++)
             {
-                pts[c] = Convert.ToDouble(campi[c]);
+                pts[c] = Convert.ToDouble(campi[c], CultureInfo.InvariantCulture);
             }
             return pts;
         }
