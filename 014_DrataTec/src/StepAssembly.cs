@@ -453,7 +453,7 @@ namespace DrataTec
                                 }
                                 // Complex entity; control points are nested one list per row.
                                 Testo.Add(NL + "(BOUNDED_SURFACE()B_SPLINE_SURFACE(" + SP.ML[i].FL[j].gradoU + "," +
-                                                 SP.ML[i].FL[j].gradoV + ",(" + LaSequenza + "));");
+                                                 SP.ML[i].FL[j].gradoV + ",(" + LaSequenza + ")));");
                             }
                             else if (SP.ML[i].FL[j].TipoF == FaceType.B_SPLINE_SURFACE_WITH_KNOTS)
                             {
@@ -879,7 +879,7 @@ namespace DrataTec
                             // come from WriteEdgeCartesianPoint, which runs later in the pass.
                             LaSequenza += "#" + E.CARTESIAN_POINTs[k];
                         }
-                        Testo.Add(NL + goption + E.grado + ",(" + LaSequenza + "));");
+                        Testo.Add(NL + goption + E.grado + ",(" + LaSequenza + "))" + (E.TipoE == EdgeType.B_SPLINE_CURVE ? ")" : "") + ";");
                     }
             }
         }
