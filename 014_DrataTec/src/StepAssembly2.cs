@@ -152,7 +152,7 @@ namespace DrataTec
                                 // starts. Continuation lines are concatenated with no separator.
                                 StepL[l] = textStep.ToString();
                             }
-                            sss = S.Split('=');
+                            sss = S.Split(new char[] { '=' }, 2);
                             l = GM.NumeroRiga(sss[0].Trim());
                             if (l >= StepL.Length)
                             {
@@ -665,6 +665,8 @@ namespace DrataTec
                     if (AD != null)
                     {
                         advanced_face.Add(AD);
+                        StepL[location] = AD;
+                        SA.ADVANCED_FACEL.Add(AD);
                     }
                 }
                 else if (StepL[location] is ADVANCED_FACE)
@@ -781,6 +783,7 @@ namespace DrataTec
             {
                 CLOSED_SHELL = (CLOSED_SHELL)StepL[locc];
             }
+            SA.STEP_MODELL.Remove(CLOSED_SHELL);
             // The array is shared with the shell, not copied, so a change to one shows in the
             // other.
             ADVANCED_FACEs = CLOSED_SHELL.ADVANCED_FACEs;
@@ -923,11 +926,11 @@ namespace DrataTec
             // Type
             if (campi2 == "CONVERSION_BASED_UNIT")
             {
-                if (campi[0] == "INCH")
+                if (campi[0].Trim('\'') == "INCH")
                 {
                     unit = 2;
                 }
-                else if (campi[0] == "DEGREE")
+                else if (campi[0].Trim('\'') == "DEGREE")
                 {
                     unit = 3;
                 }
