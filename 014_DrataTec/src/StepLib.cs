@@ -38,10 +38,10 @@ namespace DrataTec
             this.F = new Faccia();
             this.F.TYPE_SURFACE = GM.NumeroRiga(campi[2]);
             // Faces are shared by surface entity number: if a face already in FL uses the same
-            // surface, that instance is reused and the offset reading below is skipped.
+            // surface with no offset, that instance is reused and the offset reading below is skipped.
             for (int i = 0; i < FL.Count; i++)
             {
-                if (FL[i].TYPE_SURFACE == this.F.TYPE_SURFACE)
+                if (FL[i].TYPE_SURFACE == this.F.TYPE_SURFACE && FL[i].offset == this.F.offset)
                 {
                     F = FL[i];
                     return;
@@ -222,6 +222,7 @@ namespace DrataTec
                 SMO.EL.Add(E.ClonaEdge());
             }
             //Compilo VL e EL del clone sulla base di SMO.AFL
+            SMO.EL.Clear();
             SMO.CompilaVL();
 
             return SMO;
@@ -679,6 +680,10 @@ namespace DrataTec
                 }
                 var campi2 = GM.CampiFunzione(campi[1]);
                 LeggiModelli(StepL, campi2, useDeg);
+                for (int i = 0; i < ML.Count; i++)
+                {
+                    ML[i].CompilaVL();
+                }
             }
                 StepL = null;
         }
@@ -723,12 +728,6 @@ namespace DrataTec
                     LeggiModelli(StepL, campiSub, useDeg);
 
                 }
-            }
-            // CompilaVL runs over all of ML at every level of recursion, so models already
-            // processed at an inner level get their edges and vertices appended again.
-            for (int i = 0; i < ML.Count; i++)
-            {
-                ML[i].CompilaVL();
             }
         }
 
