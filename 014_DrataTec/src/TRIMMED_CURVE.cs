@@ -36,18 +36,30 @@ namespace DrataTec
         }
 
         /// <summary>
-        /// Accepts either "(#n)" or a list holding "PARAMETER_VALUE(..)" before a reference, taking
-        /// the second comma item in that case.
+        /// Accepts either "(#n)" or a list holding "PARAMETER_VALUE(..)" and a reference, taking
+        /// the comma item that holds the reference in that case.
         /// </summary>
         private void LeggiP(string S, object[] StepL, ref CARTESIAN_POINT P )
         {
             //#207=TRIMMED_CURVE('',#208,(PARAMETER_VALUE(0.)),(PARAMETER_VALUE(1.122731407205)),.T.,.PARAMETER.);
             int IDt;
   
-            // For "(PARAMETER_VALUE(0.)),(#12)" the split gives index 1 = "(#12" after trimming; a
-            // record with a parameter value only has no second item and throws.
+            // For "(PARAMETER_VALUE(0.)),(#12)" the item holding "#12" is used; a
+            // record with a parameter value only leaves the point unset.
             if(S.Contains("PARAMETER_VALUE"))
-                 IDt = Convert.ToInt32(S.Trim().TrimStart('(').TrimEnd(')').Split(',')[1].Replace("#", ""));
+            {
+                IDt = -1;
+                foreach (string item in S.Split(','))
+                {
+                    string t = item.Trim().Trim('(', ')').Trim();
+                    if (t.StartsWith("#"))
+                    {
+                        IDt = Convert.ToInt32(t.Replace("#", ""));
+                        break;
+                    }
+                }
+                if (IDt < 0) return;
+            }
             else
              IDt = Convert.ToInt32(S.Trim().TrimStart('(').TrimEnd(')').Replace("#", ""));
 
