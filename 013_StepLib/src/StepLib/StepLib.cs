@@ -114,6 +114,7 @@ namespace StepLib
 
             // Run after cloning the edges so the copy's bounds are re-linked to one shared Edge
             // per EDGE number rather than to per-face copies.
+            Mod.EL.Clear();
             Mod.CompilaVL();
 
             Mod.Layer = Layer;
