@@ -78,8 +78,8 @@ namespace Any2BlyC
 
         private void Form1_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Closing the form opens the collected log if it holds any messages.
-            NX2BlySSta.Errors.ViewLog();
+            // Closing the form opens the collected log, when there is one, if it holds any messages.
+            if (NX2BlySSta.Errors != null) NX2BlySSta.Errors.ViewLog();
         }
 
         private void AbortB_Click(object sender, EventArgs e)
