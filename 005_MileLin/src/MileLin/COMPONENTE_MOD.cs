@@ -414,7 +414,7 @@ namespace MileLin
                 // not cached.
                 newList = GL.GenLists(1);
                 if (newList != 0)
-                    GL.NewList(newList, ListMode.Compile);
+                    GL.NewList(newList, ListMode.CompileAndExecute);
             }
 
             GL.LineWidth(1.5f);
