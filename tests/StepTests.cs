@@ -144,8 +144,23 @@ namespace Tests
             List<Modello> ML = Assert.Single(Leggi(Out).Parti).ML;
             Assert.Equal(2, ML.Count);
             Assert.All(ML, M => Assert.Equal(6, M.AFL.Count));
+            // Each instance's copy writes its 12 edges once.
+            Assert.Equal(24, File.ReadLines(Out).Count(l => l.Contains("=EDGE_CURVE(")));
             Assert.Equal(new double[] { 0, 0, 0, 10, 6, 4 }, Ingombro(ML[0]));
             Assert.Equal(new double[] { 14, 0, 0, 20, 10, 4 }, Ingombro(ML[1]).Select(x => Math.Round(x, 9)));
+        }
+
+        [Fact]
+        public void SuperficieToroidale_InRadianti_TieneIlRaggioMinore()
+        {
+            // The box's first face on a torus of radii 10 and 2, in a file whose angles are
+            // radians: the minor radius is a length, read and written as it is.
+            string In = Path.Combine(Dir, "toro.stp"), Out = Path.Combine(Dir, "toro_out.stp");
+            File.WriteAllText(In, new System.Text.RegularExpressions.Regex(@"PLANE\('',(#\d+)\)").Replace(ScatolaStep(false), "TOROIDAL_SURFACE('',$1,10.,2.)", 1));
+            StepAssembly SA = Leggi(In);
+            Assert.True(SA.ScriviStep(Out));
+            foreach (StepAssembly S in new[] { SA, Leggi(Out) })
+                Assert.Equal(",10.,2.", S.Parti[0].ML[0].FL.Single(F => F.TipoF == FaceType.TOROIDAL_SURFACE).ExtraData);
         }
 
         [Fact]
