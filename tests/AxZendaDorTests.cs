@@ -34,7 +34,7 @@ namespace Tests
             ZendaDor.ICynoriaGammaBLYXEvents_onWMEventiEventHandler a = (evento, par) => ricevuti.Add("a " + evento + " " + par);
             ZendaDor.ICynoriaGammaBLYXEvents_onWMEventiEventHandler b = (evento, par) => ricevuti.Add("b " + evento + " " + par);
 
-            // Handlers added to the control go through 007's provider (ComEventInterface), one sink and cookie each.
+            // Handlers added to the control go through ZendaDor's provider (ComEventInterface), one sink and cookie each.
             control.onWMEventi += a;
             control.onWMEventi += b;
             control.onWMEventi += a;

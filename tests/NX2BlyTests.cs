@@ -1,4 +1,4 @@
-// Tests of the NX2Bly add-in (010 NX2Bly3dLib2 + 001 Any2BlyC, in MileLin) on the NX stand-in (stubs/NXOpen and its
+// Tests of the NX2Bly add-in (NX2Bly3dLib2 + Any2BlyC, in MileLin) on the NX stand-in (stubs/NXOpen and its
 // native libufun): NX2Bly3d.Main on the displayed part, OK on its settings window, and the .bly that comes out.
 using System;
 using System.Collections;

@@ -1,4 +1,4 @@
-// Tests of the NX2GL add-in (011 + 002 Any2GL): the MELNOTOR block exchanged with GuideLine, the clamp marks, and the
+// Tests of the NX2GL add-in (NX2GL + Any2GL): the MELNOTOR block exchanged with GuideLine, the clamp marks, and the
 // clamp update with its seats on the NX stand-in (stubs/NXOpen).
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Tests of the OpenAssembly journal (012), run on the NX stand-in (stubs/NXOpen) the way NX runs it.
+// Tests of the OpenAssembly journal, run on the NX stand-in (stubs/NXOpen) the way NX runs it.
 using System;
 using System.IO;
 using NXOpen;

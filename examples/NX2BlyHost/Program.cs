@@ -1,4 +1,4 @@
-// Example host of the NX2Bly add-in (010 + 001) on the NX stand-in (stubs/NXOpen): NX displays parts/assy.prt (a block
+// Example host of the NX2Bly add-in (NX2Bly3dLib2 + Any2BlyC) on the NX stand-in (stubs/NXOpen): NX displays parts/assy.prt (a block
 // and a cylinder placed on it), runs the add-in as NX does, and the user presses OK on its settings window; the .bly
 // it writes is read back. Then the viewer's way: RenderC.OpenFile on the same .prt, with UGII_ROOT_DIR at nx/.
 using System;

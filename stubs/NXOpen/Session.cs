@@ -1,5 +1,5 @@
 // Stand-in for the Siemens NX host API (NXOpen), which cannot be had here: a plain in-memory NX session that lets
-// the project's NX code (001, 010, 011, 012) run without NX. It holds only the members those files call.
+// the project's NX code (Any2BlyC, NX2Bly3dLib2, NX2GL, OpenAssembly) run without NX. It holds only the members those files call.
 // Parts are read from part files in the stand-in's own plain text format (one item a line, '#' starts a comment,
 // numbers with '.' decimals, lengths in the part's units, angles in radians):
 //   units mm|inch
@@ -30,7 +30,7 @@ using System.Linq;
 using NXOpen.Assemblies;
 using NXOpen.Drawings;
 
-// NX 6 or later, which the NX2Bly viewer path (005 NX2Bly) wants.
+// NX 6 or later, which the NX2Bly viewer path (MileLin's NX2Bly) wants.
 [assembly: System.Reflection.AssemblyVersion("6.0.0.0")]
 
 namespace NXOpen

@@ -1,5 +1,5 @@
 // Stand-in for the ZendaDor ActiveX control (Interop.ZendaDor): the ActiveX control is outside code that can't be
-// had. It gives the interop types the wrapper (004) and the event provider (007) use, and a plain managed control
+// had. It gives the interop types the wrapper (AxZendaDor) and the event provider (ZendaDor) use, and a plain managed control
 // object, CynoriaGammaBLYXClass, that keeps its settings, spheres and selected parts in memory and raises
 // onWMEventi through its connection point. It has no database, screens or dialogs of the real control.
 using System;
@@ -38,7 +38,7 @@ namespace ZendaDor
         void WMParticolariSelezionati(string aParticolari);
     }
 
-    /// <summary>The control's event interface; its IID is the one 007's provider asks the connection point for.</summary>
+    /// <summary>The control's event interface; its IID is the one ZendaDor's provider asks the connection point for.</summary>
     [Guid("498af8c3-86e9-4586-b862-e9b74bcc8df7")]
     public interface ICynoriaGammaBLYXEvents
     {
@@ -69,7 +69,7 @@ namespace ZendaDor
 
     /// <summary>
     /// The control object. Each call that changes its data raises onWMEventi with the method's name and its
-    /// main argument; onWMEventi handlers added to the object itself go through 007's event provider, as the
+    /// main argument; onWMEventi handlers added to the object itself go through ZendaDor's event provider, as the
     /// runtime does for the COM object.
     /// </summary>
     public class CynoriaGammaBLYXClass : ICynoriaGammaBLYX, ICynoriaGammaBLYXEvents_Event, ComTypes.IConnectionPointContainer

@@ -9,7 +9,7 @@ using OpenTK.Graphics.OpenGL;
 namespace JalvoVo
 {
     /// <summary>
-    /// The rest of the main window: the state and commands the configurator's classes (008: BOM,
+    /// The rest of the main window: the state and commands the configurator's classes (BOM,
     /// FCSF2, PDFWRITER, OrientWindow, Ball, ListOfHoles ...) use. The scene is drawn by RenC on
     /// the right panel; each set-up ("ST", 0..8, machine phases 9..17) has its documents in
     /// doclist (0 table, 1 second table, 2 part, 3 machine-phase table) and its items in cubelist.
