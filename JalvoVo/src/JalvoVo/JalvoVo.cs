@@ -210,7 +210,7 @@ namespace JalvoVo
         {
             for (int i = 0, size = m_ArrayFaceNeighbor.Count; i < size; ++i)
                 for (int j = 0; j < 3; ++j)
-                    if (m_ArrayFaceNeighbor[i].fff(j) == null)
+                    if (m_ArrayFaceNeighbor[i].FaceAcrossEdge(j) == null)
                         if (m_ArrayFaceNeighbor[i].v(j) == this || m_ArrayFaceNeighbor[i].v((j + 1) % 3) == this)
                             return true;
 

@@ -211,7 +211,7 @@ namespace JalvoVo
         /// <summary>
         /// The face across edge i (from v(i) to v(i+1)), or null on a border.
         /// </summary>
-        public CFace3d fff(int i)
+        public CFace3d FaceAcrossEdge(int i)
         {
             foreach (CFace3d f in m_v[i].m_ArrayFaceNeighbor)
                 if (f != this && f.HasVertex(m_v[(i + 1) % 3])) return f;

@@ -227,7 +227,7 @@ namespace MileLin {
             }
         }
 
-        private void mmm(Message message) {
+        private void HandleCopyData(Message message) {
             COPYDATASTRUCT cOPYDATASTRUCT = (COPYDATASTRUCT)message.GetLParam(typeof(COPYDATASTRUCT));
             // Only payloads exactly the size of MyStruct are accepted: a 4-byte int plus 256
             // UTF-16 chars, 4 + 512 = 516 bytes. A sender must marshal the same layout or the
@@ -354,7 +354,7 @@ namespace MileLin {
                 // WM_COPYDATA is treated as a viewer request only when WParam is 8888; other
                 // copies fall through to base handling.
                 if(message.Msg == 74 && (int)message.WParam == 8888) {
-                    mmm(message);
+                    HandleCopyData(message);
                 } else
                     if(message.Msg == 52042) {
                     // A non-zero WParam refits the model before the GL scene is resized to the
@@ -787,21 +787,21 @@ namespace MileLin {
             }
             if(e.TranslationVector != null) {
                 if(e.TranslationVector.Y != 0) {
-                    // Pushing along Y scales zoom by 1 − Y/(5000·mmmm). Example: mmmm 1 and Y 500
+                    // Pushing along Y scales zoom by 1 − Y/(5000·Mouse3DDivisor). Example: Mouse3DDivisor 1 and Y 500
                     // give 0.9.
-                    R.zoom *= 1.0 - (double)e.TranslationVector.Y / (5000.0 * R.mmmm);
+                    R.zoom *= 1.0 - (double)e.TranslationVector.Y / (5000.0 * R.Mouse3DDivisor);
                     R.ReSizeGLScene(R.RenderPanel.ClientSize.Width, R.RenderPanel.ClientSize.Height, false);
                 }
-                R.dx = (double)(int)e.TranslationVector.X * R.zoom / R.mmmm;
-                R.dy = (double)(int)(-e.TranslationVector.Z) * R.zoom / R.mmmm;
+                R.dx = (double)(int)e.TranslationVector.X * R.zoom / R.Mouse3DDivisor;
+                R.dy = (double)(int)(-e.TranslationVector.Z) * R.zoom / R.Mouse3DDivisor;
                 // Translation is zeroed once consumed so the same event is not applied twice.
                 e.TranslationVector.X = (e.TranslationVector.Y = (e.TranslationVector.Z = 0));
             }
             // Rotation is ignored only while Alt alone is held; Alt with another modifier does not
             // match.
             if(Control.ModifierKeys != Keys.Alt && e.RotationVector != null && (e.RotationVector.X != 0 || e.RotationVector.Y != 0 || e.RotationVector.Z != 0)) {
-                // Rotation scale is 1/(2·mmmm), e.g. 0.5 for mmmm 1.
-                double num = 1.0 / (R.mmmm * 2.0);
+                // Rotation scale is 1/(2·Mouse3DDivisor), e.g. 0.5 for Mouse3DDivisor 1.
+                double num = 1.0 / (R.Mouse3DDivisor * 2.0);
                 if(e.RotationVector.X == 0 && e.RotationVector.Y == 0 && e.RotationVector.Z != 0) {
                     // A twist alone turns the view about the model's Z axis as seen from the eye.
                     R.xx = -(double)(int)e.RotationVector.Z * num * R.proj[8];

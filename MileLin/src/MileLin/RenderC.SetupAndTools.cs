@@ -483,7 +483,7 @@ namespace MileLin
         private Point LastPt = default(Point);
         public TransformMode TransformCROnly = TransformMode.OverridePropagate;
         internal List<BlySmallBase> BlySmallChildren = new List<BlySmallBase>();
-        public double mmmm = 5d;
+        public double Mouse3DDivisor = 5d;
         public bool invertCTRL = true;
         private double oldZoom = 1d;
         public bool toSort = true;

@@ -367,7 +367,7 @@ namespace MileLin
 
 
 
-        int aa(List<ParteBly> PLL)
+        int ResizeAllColorArrays(List<ParteBly> PLL)
         {
             int q = 0;
             foreach (ParteBly Parte in PLL)
