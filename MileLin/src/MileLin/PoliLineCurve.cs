@@ -228,18 +228,15 @@ namespace MileLin
             {
                 // The length is recomputed from the current points on every read.
                 Length_ = 0;
-                if (Length_ == 0)
+                fixed (double* pts = p)
                 {
-                    fixed (double* pts = p)
+                    double* tmp1 = pts;
+                    for (int i = 1; i < num_p; i++)
                     {
-                        double* tmp1 = pts;
-                        for (int i = 1; i < num_p; i++)
-                        {
-                            // The sum is taken over segment lengths. Example: segments 3 and 4
-                            // give 7.
-                            Length_ += Math.Sqrt(MELNOTORMath.Vec3DistanceNoSquare(tmp1, tmp1 + 3));
-                            tmp1 += 3;
-                        }
+                        // The sum is taken over segment lengths. Example: segments 3 and 4
+                        // give 7.
+                        Length_ += Math.Sqrt(MELNOTORMath.Vec3DistanceNoSquare(tmp1, tmp1 + 3));
+                        tmp1 += 3;
                     }
                 }
                 return Length_;

@@ -148,8 +148,8 @@ namespace MileLin
                 // 2,000,000 mm^3 at 7.85 g/cm^3 gives 15.7 kg.
                 // The bodies counted are those of C and of the components below it.
                 foreach (ModelloBlyR M in SelectedModelsPlus)
-                    for (ComponenteBlyR P = M.CR; P != null; P = P.ParentComponent)
-                        if (P == C) { mass += (M.M.Volume * M.M.Density) / 1000000; break; }
+                    if (M.CR != null && M.CR.isDescendantCR(C))
+                        mass += (M.M.Volume * M.M.Density) / 1000000;
                 S.AppendLine("\tMass = " + Math.Round(mass, 2) + "Kg");
             }
             if(Models != null)
